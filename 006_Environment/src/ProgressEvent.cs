@@ -1,0 +1,7 @@
+using System;
+
+namespace Environment
+{
+	public delegate void ProgressEvent(object sender, ProgressEventArgs e);
+	
+}

@@ -1,0 +1,10 @@
+namespace Environment
+{
+	public enum ProgressTypeEnum
+	{
+		Download,
+		Import,
+		Export,
+		CheckForUpdates
+	}
+}
