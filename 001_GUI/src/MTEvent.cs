@@ -13,4 +13,20 @@ namespace GUI
 	public delegate void TimerEvent(object sender, TimerEventArgs e);
 	internal delegate void DelegateRefresh();
 	#endregion // Delegates
+
+	#region MTModEventArgs class
+	public class MTModEventArgs : System.EventArgs
+	{
+		private string modName;
+
+		public MTModEventArgs(string modName)
+		{
+			this.modName = modName;
+		}
+		public string ModName
+		{
+			get {return this.modName;}
+		}
+	}
+	#endregion
 }

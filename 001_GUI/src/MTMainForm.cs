@@ -766,7 +766,7 @@ namespace GUI
 		
 		void EventHandler_ModEvent(ModInstalledEventArgs e) 
 		{	
-			if(e.ModInstalleEnum == ModInstalleEnum.ModExist)
+			if(e.ModInstalleEnum == ModInstalleEnum.ModExists)
 			{
 				MTDialogResult result = MTDialogs.YesNoDialog(e.ModName+" exists",e.ModName + " already exists. \nDo you want to replace it?");
 				if(result == MTDialogResult.Yes)
@@ -777,7 +777,7 @@ namespace GUI
 				}
 			}
 
-			if(e.ModInstalleEnum == ModInstalleEnum.ModFilesExist)
+			if(e.ModInstalleEnum == ModInstalleEnum.FileExists)
 			{
 				MTDialogs.MessageBox(e.ModName+" file exists","One or more files of " + e.ModName + " already exists\n");
 			}
@@ -845,7 +845,7 @@ namespace GUI
 			mtModsLists.Invoke(new DelegateRefresh(InvokeRefresh));
 			
 			// Display news on first time
-			if(e.ProgressType == ProgressTypeEnum.Check) 
+			if(e.ProgressType == ProgressTypeEnum.CheckForUpdates) 
 			{
 				// News is shown only after a Check progress ends, not after downloads, imports or
 				// exports.
@@ -1110,7 +1110,7 @@ namespace GUI
 		// Generals main menu option
 		private void mtMenuItem_CnCGenerals_MTItemActivated(object sender, System.EventArgs e)
 		{
-			SetActiveGame(GamesEnum.CnC_Generals);
+			SetActiveGame(GamesEnum.CnCGenerals);
 		}
 		
 		// Tournament main menu option
@@ -1122,7 +1122,7 @@ namespace GUI
 		// Battlefiedl main menu
 		private void mtMenuItem_Battlefield_MTItemActivated(object sender, System.EventArgs e)
 		{
-			SetActiveGame(GamesEnum.Battlefield1942);
+			SetActiveGame(GamesEnum.Battlefield);
 		}
 		
 		// Sets the active game

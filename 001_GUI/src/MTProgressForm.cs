@@ -198,11 +198,11 @@ namespace GUI
 		{
 			switch (e.ProgressCreation)
 			{
-				case ProgressCreationEnum.Start:
+				case ProgressCreationEnum.Check:
 					this.InfoTextA = e.InfoString;
 					break;
 
-				case ProgressCreationEnum.SecondaryDownloader:
+				case ProgressCreationEnum.Assign:
 					break;
 			}
 		}
@@ -238,18 +238,18 @@ namespace GUI
 		}
 
 		/// <summary>
-		/// Success and Fail update the same labels. Any other value leaves both labels unchanged.
+		/// Disconnecting and Idle update the same labels. Any other value leaves both labels unchanged.
 		/// </summary>
 		public  void mtProgressEndHandler(object sender, ProgressEndEventArgs e)
 		{
 			switch (e.ProgressEndEnum)
 			{
-				case ProgressEndEnum.Success:
+				case ProgressEndEnum.Disconnecting:
 					this.InfoTextA = e.InfoString;
 					this.InfoTextB = e.FileName;
 					break;
 
-				case ProgressEndEnum.Fail:
+				case ProgressEndEnum.Idle:
 					this.InfoTextA = e.InfoString;
 					this.InfoTextB = e.FileName;
 					break;

@@ -5,6 +5,8 @@ namespace Environment
 		Download,
 		Import,
 		Export,
-		CheckForUpdates
+		CheckForUpdates,
+		IniCopy,
+		Fail
 	}
 }

@@ -40,7 +40,7 @@ namespace Logic
 
 		public override Environment.GamesEnum Game
 		{
-			get { return Environment.GamesEnum.BF2; }
+			get { return Environment.GamesEnum.Battlefield; }
 		}
 
 		/// <summary>
@@ -287,12 +287,12 @@ namespace Logic
 			// whether to continue.
 			if (_modsControl.modConflictExists(_installedNode))
 			{
-				FireModInstalledEvent(new ModInstalledEventArgs(Environment.ModInstalleEnum.Conflict, zipFilePath, _installedNode.Name, _installedNode.Files));
+				FireModInstalledEvent(new ModInstalledEventArgs(Environment.ModInstalleEnum.ModExists, zipFilePath, _installedNode.Name, _installedNode.Files));
 				return;
 			}
 			if (_modsControl.filesConflictExists(_installedNode))
 			{
-				FireModInstalledEvent(new ModInstalledEventArgs(Environment.ModInstalleEnum.Overwrite, zipFilePath, _installedNode.Name, _installedNode.Files));
+				FireModInstalledEvent(new ModInstalledEventArgs(Environment.ModInstalleEnum.FileExists, zipFilePath, _installedNode.Name, _installedNode.Files));
 				return;
 			}
 			CopyFromZip(zipFilePath);

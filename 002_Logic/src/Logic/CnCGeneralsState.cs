@@ -62,7 +62,7 @@ namespace Logic
 
 		public override Environment.GamesEnum Game
 		{
-			get { return Environment.GamesEnum.CNCGENERALS; }
+			get { return Environment.GamesEnum.CnCGenerals; }
 		}
 
 		public override void Download(string displayName, bool resume)
@@ -611,12 +611,12 @@ namespace Logic
 			_taskList.Resume = false;
 			if (_modsControl.modConflictExists(_installedNode))
 			{
-				FireModInstalledEvent(new ModInstalledEventArgs(Environment.ModInstalleEnum.Conflict, zipFilePath, _installedNode.Name, _installedNode.Files));
+				FireModInstalledEvent(new ModInstalledEventArgs(Environment.ModInstalleEnum.ModExists, zipFilePath, _installedNode.Name, _installedNode.Files));
 				return;
 			}
 			if (_modsControl.filesConflictExists(_installedNode))
 			{
-				FireModInstalledEvent(new ModInstalledEventArgs(Environment.ModInstalleEnum.Overwrite, zipFilePath, _installedNode.Name, _installedNode.Files));
+				FireModInstalledEvent(new ModInstalledEventArgs(Environment.ModInstalleEnum.FileExists, zipFilePath, _installedNode.Name, _installedNode.Files));
 				return;
 			}
 			CopyFromZip(zipFilePath);

@@ -259,7 +259,7 @@ namespace Logic
 			{
 				_taskList.TaskList.Add(_installedNode.Files[i]);
 			}
-			_taskList.ProgressType = ProgressTypeEnum.download;
+			_taskList.ProgressType = ProgressTypeEnum.Download;
 
 			DownloadEndEventHandler(null, null);
 		}
@@ -282,7 +282,7 @@ namespace Logic
 				_taskList.TaskList.Add(GameFTPFolder + IndexFileName);
 				_taskList.TaskList.Add(GameFTPFolder + "\\" + _setupGameDir);
 				_taskList.TargetDirectory = Settings.Instance.CurrentDirectory;
-				_taskList.ProgressType = ProgressTypeEnum.update;
+				_taskList.ProgressType = ProgressTypeEnum.CheckForUpdates;
 
 				_rfs = new RemoteFtpFileSystem(Settings.Instance.RemoteDirectory, 
 					Settings.Instance.FtpUserName, Settings.Instance.FtpPassword, _retries);
@@ -316,7 +316,7 @@ namespace Logic
 			{
 				_taskList.TaskList.Add(_installedNode.Files[i]);
 			}
-			_taskList.ProgressType = ProgressTypeEnum.import;
+			_taskList.ProgressType = ProgressTypeEnum.Import;
 
 			try
 			{
@@ -346,7 +346,7 @@ namespace Logic
 			{
 				_taskList.TaskList.Add(_installedNode.Files[i]);
 			}
-			_taskList.ProgressType = ProgressTypeEnum.export;
+			_taskList.ProgressType = ProgressTypeEnum.Export;
 
 			ExportEndEventHandler(this, null);
 		}
@@ -484,7 +484,7 @@ namespace Logic
 
 		protected void ImportEndEventHandler(object sender, Environment.ProgressEndEventArgs e)
 		{
-			if((e != null) && (e.ProgressEndEnum != ProgressEndEnum.file))
+			if((e != null) && (e.ProgressEndEnum != ProgressEndEnum.Idle))
 			{
 				return;
 			}
@@ -547,7 +547,7 @@ namespace Logic
 
 		protected void ExportEndEventHandler(object sender, Environment.ProgressEndEventArgs e)
 		{
-			if((e != null) && (e.ProgressEndEnum != ProgressEndEnum.file))
+			if((e != null) && (e.ProgressEndEnum != ProgressEndEnum.Idle))
 			{
 				return;
 			}
@@ -585,7 +585,7 @@ namespace Logic
 
 		protected void DownloadEndEventHandler(object sender, Environment.ProgressEndEventArgs e)
 		{
-			if((e != null) && (e.ProgressEndEnum != ProgressEndEnum.file))
+			if((e != null) && (e.ProgressEndEnum != ProgressEndEnum.Idle))
 			{
 				return;
 			}
@@ -625,7 +625,7 @@ namespace Logic
 
 		protected void CheckForUpdatesEndEventHandler(object sender, Environment.ProgressEndEventArgs e)
 		{
-			if((e != null) && (e.ProgressEndEnum != ProgressEndEnum.file))
+			if((e != null) && (e.ProgressEndEnum != ProgressEndEnum.Idle))
 			{
 				return;
 			}

@@ -378,13 +378,13 @@ namespace Logic
 			// On a conflict, the outcome is only reported through the event and nothing is copied.
 			if (_modsControl.modConflictExists(_installedNode) )
 			{
-				FireModInstalledEvent(new ModInstalledEventArgs (ModInstalleEnum.modExists,zipFilePath,_installedNode.Name, _installedNode.Files));
+				FireModInstalledEvent(new ModInstalledEventArgs (ModInstalleEnum.ModExists,zipFilePath,_installedNode.Name, _installedNode.Files));
 				return;
 			}
 			else
 			if (_modsControl.filesConflictExists(_installedNode))
  			{
-				FireModInstalledEvent(new ModInstalledEventArgs (ModInstalleEnum.filesExists, zipFilePath,_installedNode.Name, _installedNode.Files));
+				FireModInstalledEvent(new ModInstalledEventArgs (ModInstalleEnum.FileExists, zipFilePath,_installedNode.Name, _installedNode.Files));
 				return;
 			}
 			else

@@ -8,8 +8,6 @@ using System.Threading;
 
 namespace Ftp
 {
-	public delegate void FtpClientStatusEvent(Object sender, FtpClientEventArgs e); 
-	public delegate void FtpClientErrorEvent(Object sender, FtpClientErrorEventArgs e);
 
 	public class FtpClientErrorEventArgs
 	{

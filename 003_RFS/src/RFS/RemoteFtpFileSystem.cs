@@ -114,19 +114,19 @@ namespace RFS
       switch(e.FtpStatusEnum)
       {
         case (FtpStatusEnum.Connecting):
-                ProgressCreationEventHandler(sender,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Loading,e.InfoString,e.Success));
+                ProgressCreationEventHandler(sender,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Check,e.InfoString,e.Success));
                 break;
         case (FtpStatusEnum.Authorizing):
-                ProgressCreationEventHandler(sender,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Unloading, e.InfoString,e.Success));
+                ProgressCreationEventHandler(sender,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Assign, e.InfoString,e.Success));
                 break;
         case (FtpStatusEnum.Connected):
                 ProgressBeginEventHandler(sender,new Environment.ProgressBeginEventArgs(e.FileName,e.InfoString,e.FileSize,e.DownloadPosition,e.Success)); // download
                 break;
         case (FtpStatusEnum.Transfering):
-                ProgressEventHandler(sender,new Environment.ProgressEventArgs(Environment.ProgressEnum.Download,e.FileName,e.InfoString,e.DownloadPosition,e.FileSize,e.Success));
+                ProgressEventHandler(sender,new Environment.ProgressEventArgs(Environment.ProgressEnum.Received,e.FileName,e.InfoString,e.DownloadPosition,e.FileSize,e.Success));
                 break;
         case (FtpStatusEnum.Disconnecting):
-                ProgressEndEventHandler(sender,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.DownloadFinished,e.FileName,e.InfoString,e.DownloadPosition,e.Success)); 
+                ProgressEndEventHandler(sender,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.Disconnecting,e.FileName,e.InfoString,e.DownloadPosition,e.Success)); 
                 
                 break;
         case (FtpStatusEnum.Idle):

@@ -59,7 +59,7 @@ namespace RFS
     private string DoCopyToRFS(string filePath)
     {
       // Time to start zipping
-      ProgressCreationEventHandler(this,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Loading,filePath,true));
+      ProgressCreationEventHandler(this,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Check,filePath,true));
      
       if (filePath == null)      
       {
@@ -77,7 +77,7 @@ namespace RFS
           //Zip archive is not created yet
           try
           {
-            ProgressCreationEventHandler(this,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Unloading,filePath.Substring(filePath.LastIndexOf(@"\")+1),true));
+            ProgressCreationEventHandler(this,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Assign,filePath.Substring(filePath.LastIndexOf(@"\")+1),true));
             Init();
           }
           catch (Exception e)
@@ -122,7 +122,7 @@ namespace RFS
             // were the last file, so the part already written stays in the archive.
             if (_bTerminate)
             {
-              ProgressEndEventHandler(this,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.DownloadFinished,filePath.Substring(filePath.LastIndexOf(@"\")+1),"Zipping terminated ",fs.Position,false));
+              ProgressEndEventHandler(this,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.Disconnecting,filePath.Substring(filePath.LastIndexOf(@"\")+1),"Zipping terminated ",fs.Position,false));
               fs.Close();
               LastFile = true;
               Finalize();
@@ -131,10 +131,10 @@ namespace RFS
             }
             zos.Write(b,0,size);
 
-            ProgressEventHandler(this,new Environment.ProgressEventArgs(Environment.ProgressEnum.Download,fs.Name.Substring(fs.Name.LastIndexOf(@"\")+1),"Zipping ",fs.Position,fs.Length,true));
+            ProgressEventHandler(this,new Environment.ProgressEventArgs(Environment.ProgressEnum.Received,fs.Name.Substring(fs.Name.LastIndexOf(@"\")+1),"Zipping ",fs.Position,fs.Length,true));
           }
           
-          ProgressEndEventHandler(this,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.DownloadFinished,fs.Name.Substring(fs.Name.LastIndexOf(@"\")+1),"Finish zipping ",fs.Position,true));
+          ProgressEndEventHandler(this,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.Disconnecting,fs.Name.Substring(fs.Name.LastIndexOf(@"\")+1),"Finish zipping ",fs.Position,true));
           fs.Close();
         }
         catch (Exception )
@@ -191,7 +191,7 @@ namespace RFS
     private string DoCopyFromRFS(string fileNameOnZip,string targetDirectory )
     {
       // Time to start extracting/decompressing
-      ProgressCreationEventHandler(this,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Loading,fileNameOnZip,true));
+      ProgressCreationEventHandler(this,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Check,fileNameOnZip,true));
 
       if (_remoteZipFile == "")
       {
@@ -202,7 +202,7 @@ namespace RFS
 
       try
       {
-        ProgressCreationEventHandler(this,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Unloading,fileNameOnZip,true));
+        ProgressCreationEventHandler(this,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Assign,fileNameOnZip,true));
         
         fs       = File.OpenRead(_remoteZipFile) ; 
         zis     = new ZipInputStream(fs);
@@ -245,7 +245,7 @@ namespace RFS
              }
              if (_bTerminate)
             {
-              ProgressEndEventHandler(this,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.DownloadFinished,fileNameOnZip,"Unzip terminated ",pos,false));
+              ProgressEndEventHandler(this,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.Disconnecting,fileNameOnZip,"Unzip terminated ",pos,false));
               zis.Close();
               fs.Close();
               ProgressEndEventHandler(this,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.Idle,fileNameOnZip,"Unzip terminated ",pos,false));
@@ -262,7 +262,7 @@ namespace RFS
             {
               if (_bTerminate)
               {
-                ProgressEndEventHandler(this,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.DownloadFinished,fileNameOnZip,"Unzip terminated ",pos,false));
+                ProgressEndEventHandler(this,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.Disconnecting,fileNameOnZip,"Unzip terminated ",pos,false));
 			          fs2.Close();
                 zis.Close();
                 fs.Close();
@@ -282,12 +282,12 @@ namespace RFS
 				        fs2.Close();
 				        break;
 			        }
-              ProgressEventHandler(this,new Environment.ProgressEventArgs(Environment.ProgressEnum.Download,fileNameOnZip,"UnZip ",pos,ze.Size,true));
+              ProgressEventHandler(this,new Environment.ProgressEventArgs(Environment.ProgressEnum.Received,fileNameOnZip,"UnZip ",pos,ze.Size,true));
             }
             break;
            }   // if
         }   // while
-        ProgressEndEventHandler(this,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.DownloadFinished,fileNameOnZip,"Unzip finished ",pos,true));
+        ProgressEndEventHandler(this,new Environment.ProgressEndEventArgs(Environment.ProgressEndEnum.Disconnecting,fileNameOnZip,"Unzip finished ",pos,true));
 		    if (File.Exists(targetDirectory+@"\"+fileNameOnZip.Replace("/","\\")+".swp"))
 		    {
 			    File.Move(targetDirectory+@"\"+fileNameOnZip.Replace("/","\\")+".swp",targetDirectory+@"\"+fileNameOnZip.Replace("/","\\"));
