@@ -27,7 +27,7 @@ namespace Environment
 		{
 			
 			DES des = new DESCryptoServiceProvider();
-			byte[] key = {0,0,0,0,0,0,0,0};
+			byte[] key = {23,147,61,202,88,19,240,115};
 			byte[] iv ={123,59,12,29,170,216,33,203};
 			
 			des.Key =key;
@@ -57,7 +57,7 @@ namespace Environment
 
 			
 			DES des = new DESCryptoServiceProvider();
-			byte[] key = {0,0,0,0,0,0,0,0};
+			byte[] key = {23,147,61,202,88,19,240,115};
 			byte[] iv ={123,59,12,29,170,216,33,203};
 			des.Key =key;
 			des.IV = iv;

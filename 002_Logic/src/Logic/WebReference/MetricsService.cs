@@ -13,7 +13,13 @@ namespace Logic.WebReference {
         
         /// <remarks/>
         public MetricsService() {
-            this.Url = "http://203.0.113.10/MTLogger.asmx";
+            string urlSetting = System.Configuration.ConfigurationSettings.AppSettings["Logic.WebReference.MetricsService"];
+            if ((urlSetting != null)) {
+                this.Url = urlSetting;
+            }
+            else {
+                this.Url = "http://203.0.113.10/MTLogger.asmx";
+            }
         }
         
         /// <remarks/>
