@@ -757,6 +757,8 @@ namespace GUI
 		// Display server error
 		void EventHandler_ErrorEvent(object sender,LogicErrorEventArgs e) 
 		{
+			// Raised on worker threads: handled on the form's own thread.
+			if (InvokeRequired) { Invoke(new LogicErrorEvent(EventHandler_ErrorEvent), new object[] { sender, e }); return; }
 			MTDialogs.MessageBox("ModToaster Error Notification",e.ErrorMessage);
 			// Any error also closes the progress window through the end handler with a Fail
 			// result. An error therefore never leaves a stale progress form that blocks play and
@@ -766,6 +768,8 @@ namespace GUI
 		
 		void EventHandler_ModEvent(ModInstalledEventArgs e) 
 		{	
+			// Raised on worker threads: handled on the form's own thread.
+			if (InvokeRequired) { Invoke(new ModInstalledEvent(EventHandler_ModEvent), new object[] { e }); return; }
 			if(e.ModInstalleEnum == ModInstalleEnum.ModExists)
 			{
 				MTDialogResult result = MTDialogs.YesNoDialog(e.ModName+" exists",e.ModName + " already exists. \nDo you want to replace it?");
@@ -795,6 +799,8 @@ namespace GUI
 		/// </summary>
 		void LogicProgressBeginEventHandler(object sender,LogicProgressEventArgs e)
 		{	
+			// Raised on worker threads: handled on the form's own thread.
+			if (InvokeRequired) { Invoke(new LogicProgressEvent(LogicProgressBeginEventHandler), new object[] { sender, e }); return; }
 			// Only one progress window exists at a time. A second begin while one is open just
 			// resets its value to 0 instead of stacking windows and double-subscribing handlers.
 			if(progressForm != null)
@@ -823,6 +829,8 @@ namespace GUI
 		/// </summary>
 		void LogicProgressEndEventHandler(object sender,LogicProgressEventArgs e)
 		{			
+			// Raised on worker threads: handled on the form's own thread.
+			if (InvokeRequired) { Invoke(new LogicProgressEvent(LogicProgressEndEventHandler), new object[] { sender, e }); return; }
 			// The end handler can arrive with no progress window, for example from the error
 			// handler, so it must be a no-op then.
 			if(progressForm == null)

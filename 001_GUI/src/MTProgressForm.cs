@@ -196,6 +196,8 @@ namespace GUI
 		#region Event Methods
 		public void mtProgressCreationHandler(object sender, ProgressCreationEventArgs e)
 		{
+			// Raised on worker threads: the form is updated on its own thread.
+			if (InvokeRequired) { Invoke(new ProgressCreationEvent(mtProgressCreationHandler), new object[] { sender, e }); return; }
 			switch (e.ProgressCreation)
 			{
 				case ProgressCreationEnum.Check:
@@ -209,6 +211,8 @@ namespace GUI
 
 		public void mtProgressBeginHandler(object sender, ProgressBeginEventArgs e)
 		{
+			// Raised on worker threads: the form is updated on its own thread.
+			if (InvokeRequired) { Invoke(new ProgressBeginEvent(mtProgressBeginHandler), new object[] { sender, e }); return; }
 			try
 			{
 				this.ProgressTitle	= "ModToaster";
@@ -224,6 +228,8 @@ namespace GUI
 
 		public void mtProgressHandler(object sender, ProgressEventArgs e)
 		{
+			// Raised on worker threads: the form is updated on its own thread.
+			if (InvokeRequired) { Invoke(new ProgressEvent(mtProgressHandler), new object[] { sender, e }); return; }
 			try
 			{
 				// The title reads like "(33.3%) name".
@@ -242,6 +248,8 @@ namespace GUI
 		/// </summary>
 		public  void mtProgressEndHandler(object sender, ProgressEndEventArgs e)
 		{
+			// Raised on worker threads: the form is updated on its own thread.
+			if (InvokeRequired) { Invoke(new ProgressEndEvent(mtProgressEndHandler), new object[] { sender, e }); return; }
 			switch (e.ProgressEndEnum)
 			{
 				case ProgressEndEnum.Disconnecting:
