@@ -13,4 +13,7 @@ cd install
 if [ "$(csharp -e 'Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Brivivia\ModToaster") != null')" != true ]; then
 	mono InstallHost.exe install
 fi
-exec mono ModToaster.exe
+# Main's single-instance check looks for processes named "ModToaster"; Mono names another mono
+# process after its runtime's file, so the runtime runs here under that name.
+[ -x ModToaster ] || cp "$(readlink -f "$(command -v mono)")" ModToaster
+exec ./ModToaster ModToaster.exe

@@ -3,6 +3,8 @@ using System.IO;
 using Microsoft.Win32;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ModToaster.Tests
 {
 	/// <summary>
