@@ -5,7 +5,7 @@
 # Usage: python3 metrics.py PORT LOGFILE
 import sys
 import xml.etree.ElementTree as ET
-from http.server import BaseHTTPRequestHandler, HTTPServer
+from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
 RESPONSE = (b'<?xml version="1.0" encoding="utf-8"?><soap:Envelope xmlns:soap="http://schemas.xmlsoap.org/soap/envelope/">'
             b'<soap:Body><LogReportResponse xmlns="http://tempuri.org/" /></soap:Body></soap:Envelope>')
@@ -17,6 +17,9 @@ def local(tag):
 
 
 class Handler(BaseHTTPRequestHandler):
+    # Keeps connections open as the client expects of a web service.
+    protocol_version = 'HTTP/1.1'
+
     def do_POST(self):
         body = self.rfile.read(int(self.headers.get('Content-Length', 0)))
         if 'LogReport' not in self.headers.get('SOAPAction', ''):
@@ -38,4 +41,4 @@ class Handler(BaseHTTPRequestHandler):
         self.wfile.write(RESPONSE)
 
 
-HTTPServer(('127.0.0.1', int(sys.argv[1])), Handler).serve_forever()
+ThreadingHTTPServer(('127.0.0.1', int(sys.argv[1])), Handler).serve_forever()

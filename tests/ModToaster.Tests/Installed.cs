@@ -1,5 +1,8 @@
 using System;
+using System.Configuration;
 using System.IO;
+using System.Reflection;
+using Logic.WebReference;
 using Microsoft.Win32;
 using Xunit;
 
@@ -31,6 +34,18 @@ namespace ModToaster.Tests
 				key.SetValue("comInterface", Guid.NewGuid().ToString("N"));
 			key.Close();
 			Directory.SetCurrentDirectory(Dir);
+
+			// Under the test host (which has no entry assembly) Mono's System.Web.Services replaces
+			// the configuration system on first use, and the replacement finds no appSettings; the
+			// program's own exe does not meet this. The client configuration system is put back, so
+			// that MetricsService reads the test's App.config, and no test may post anywhere else.
+			FieldInfo system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+			string url = ConfigurationManager.AppSettings["Logic.WebReference.MetricsService"];
+			object client = system.GetValue(null);
+			new MetricsService();
+			system.SetValue(null, client);
+			if (!url.StartsWith("http://127.0.0.1:") || new MetricsService().Url != url)
+				throw new InvalidOperationException("the metrics service must be the stand-in on this machine");
 		}
 
 		public void Dispose()

@@ -27,6 +27,8 @@ namespace ModToaster.Tests
 				Assert.Equal(4, form.imageList_Button_PlayNow.Images.Count);
 				Assert.Equal(new System.Drawing.Size(219, 46), form.imageList_Button_PlayNow.Images[3].Size);
 				Assert.Equal(6, form.imageList_TreeView_Icons.Images.Count);
+				// The window stays attached to the game state until the program ends; here it goes.
+				form.GetType().GetMethod("DetachStateHandlers", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
 			}
 		}
 

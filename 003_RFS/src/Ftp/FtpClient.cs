@@ -153,6 +153,8 @@ namespace Ftp
 		private String password = "anonymous@anonymous.net";
 		private String message = null;
 		private String result = null;
+		// Reply text received behind the reply that readLine returned.
+		private String unread = "";
 		private int port = 21;
 		private int bytes = 0;
 		private int resultCode = 0; 
@@ -867,23 +869,29 @@ namespace Ftp
 
 		private string readLine()
 		{
-			// Reading continues only while a read fills the whole 1024-byte buffer.
+			// Text that came behind the previous reply is read first. Reading continues while a
+			// read fills the whole 1024-byte buffer, or until a line is complete.
+			message += unread;
+			unread = "";
+			if (message.IndexOf('\n') < 0)
 			do
 			{
 				bytes = clientSocket.Receive(buffer, buffer.Length, 0);	
 				message += ASCII.GetString(buffer, 0, bytes); 
-			} while (bytes >= buffer.Length);
+			} while (bytes >= buffer.Length || (bytes > 0 && message.IndexOf('\n') < 0));
 
-			// The reply ends with "\n", so the last split element is empty and the last real line
-			// is the second-to-last element.
+			// The first final line ("ddd text") ends the reply; with none yet, the last complete
+			// line is kept. What follows it, such as the 226 that a quick transfer sends right behind
+			// its 150, is left for the next reply.
 			string[] msgArray = message.Split('\n');
-
-			if (message.Length > 2)  message = msgArray[msgArray.Length-2]; 
-			else message = msgArray[0];
+			int last = 0, end = msgArray[0].Length + 1;
+			while (last < msgArray.Length - 2 && !(msgArray[last].Length > 3 && msgArray[last][3] == ' ')) end += msgArray[++last].Length + 1;
+			unread = message.Substring(Math.Min(message.Length, end));
+			message = msgArray[last];
 
 			// A fourth character other than a space marks a multi-line reply such as "220-". The
-			// next read appends to the kept line until the final "ddd " line arrives.
-			if (message.Length >4 && !message.Substring(3,1).Equals(" ")) return readLine();
+			// next read goes on until the final "ddd " line arrives.
+			if (message.Length >4 && !message.Substring(3,1).Equals(" ")) { message = ""; return readLine(); }
 		
 			if (verboseDebugging)
 			{
@@ -1004,6 +1012,7 @@ namespace Ftp
 
 		private void cleanup()
 		{
+			unread = "";
 			if (clientSocket != null)
 			{
 				clientSocket.Close(); 
