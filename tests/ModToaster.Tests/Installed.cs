@@ -57,6 +57,7 @@ namespace ModToaster.Tests
 			}
 			RegistryKey key = Registry.LocalMachine.CreateSubKey(Key);
 			key.SetValue("InstallPath", _oldPath);
+			key.Flush();
 			key.Close();
 		}
 	}

@@ -84,5 +84,43 @@ namespace ModToaster.Tests
 				File.Delete(Installed.GameDir + "contra.jpg");
 			}
 		}
+		[Fact]
+		public void CancelStopsADownloadInProgress()
+		{
+			string served = Installed.Standins + "/ftp/ModToaster Generals MODS/cancelled.zip";
+			byte[] data = new byte[20000000];
+			new Random(1).NextBytes(data);
+			File.WriteAllBytes(served, data);
+			Mods.IndexFileHandler catalogue = new Mods.IndexFileHandler(Installed.Standins + "/ftp/ModToaster Generals MODS/cncgenerals.mi", false);
+			catalogue.Add(new Mods.IndexNode("cancelled", "cancelled.zip", "http://cancelled.example/"));
+			LogicStateBase state = LogicStateControl.Instance.State;
+			try
+			{
+				using (StateEvents events = new StateEvents())
+				{
+					state.CheckForUpdates(false);
+					Assert.True(events.WaitForEnd(ProgressTypeEnum.CheckForUpdates));
+				}
+				ProgressEvent cancel = (s, e) => state.AbortDownload();
+				using (StateEvents events = new StateEvents())
+				{
+					state.OnProgress += cancel;
+					state.Download("cancelled", false);
+					Assert.True(events.WaitFor(() => events.Ends.Count > 0));
+					state.OnProgress -= cancel;
+					Assert.False(events.Ends[0].Success);
+				}
+				Assert.False(File.Exists(Installed.GameDir + "cancelled.zip"));
+				Assert.True(new FileInfo(Installed.GameDir + "cancelled.zip.swp").Length < data.Length);
+				Assert.False(state.IsModExist("cancelled"));
+			}
+			finally
+			{
+				catalogue.RemoveByModName("cancelled");
+				catalogue.Export();
+				File.Delete(served);
+				File.Delete(Installed.GameDir + "cancelled.zip.swp");
+			}
+		}
 	}
 }
