@@ -1002,10 +1002,10 @@ namespace GUI
 			dlg.Filter = "zip files | *.zip";
 			if(dlg.ShowDialog() == DialogResult.OK)
 			{
-				// The mod name is the file name after the last backslash with its last four
-				// characters, ".zip", cut off. For example, C:\mods\Foo.zip gives "Foo". The
-				// filter limits the dialog to .zip files.
-				string name = dlg.FileName.Substring(dlg.FileName.LastIndexOf(@"\")+1);
+				// The mod name is the file name with its last four characters, ".zip", cut off.
+				// For example, C:\mods\Foo.zip gives "Foo". The filter limits the dialog to .zip
+				// files.
+				string name = Path.GetFileName(dlg.FileName);
 				LogicStateControl.Instance.State.Import(dlg.FileName,name.Remove(name.LastIndexOf("."),4));
 			}
 		}
