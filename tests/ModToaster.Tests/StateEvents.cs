@@ -25,7 +25,10 @@ namespace ModToaster.Tests
 			_state.OnModInstalled += OnMod;
 			_state.ListEvent += OnList;
 			_state.OnLogicProgressEnd += OnEnd;
+			_state.OnLogicProgressBegin += OnBegin;
 		}
+
+		void OnBegin(object sender, LogicProgressEventArgs e) { }
 
 		void OnError(object sender, LogicErrorEventArgs e) { lock (this) Errors.Add(e.ErrorMessage); _changed.Set(); }
 		void OnMod(ModInstalledEventArgs e) { lock (this) ModEvents.Add(e); _changed.Set(); }
@@ -67,6 +70,7 @@ namespace ModToaster.Tests
 			_state.OnModInstalled -= OnMod;
 			_state.ListEvent -= OnList;
 			_state.OnLogicProgressEnd -= OnEnd;
+			_state.OnLogicProgressBegin -= OnBegin;
 		}
 	}
 }

@@ -580,15 +580,8 @@ namespace Logic
 				string file = name;
 				if(file.IndexOf(".") != -1)
 				{
-					// A stale .mod copy of the same archive is cleared, read-only flag first, so
-					// the new .big is not shadowed by an old disabled one.
 					if(file.ToLower().EndsWith(".big"))
 					{
-						if(File.Exists(GameDir + file.Replace(".big", ".mod")))
-						{
-							File.SetAttributes(GameDir + file.Replace(".big", ".mod"), FileAttributes.Normal);
-							File.Delete(GameDir + file.Replace(".big", ".mod"));
-						}
 						modList.Add(GameDir + "\\" + file);
 					}
 					else
@@ -597,8 +590,6 @@ namespace Logic
 						gameDir = gameDir.Substring(0, gameDir.LastIndexOf("."));
 						if (file.EndsWith(".jpg"))
 						{
-							// An existing image of the same name is removed before copying.
-							File.Delete(GameDir + "\\" + file);
 							modList.Add(GameDir + "\\" + file);
 						}
 						else
@@ -618,6 +609,20 @@ namespace Logic
 			{
 				FireModInstalledEvent(new ModInstalledEventArgs(Environment.ModInstalleEnum.FileExists, zipFilePath, _installedNode.Name, _installedNode.Files));
 				return;
+			}
+			// Only once the checks passed, so that a refused import changes nothing: a stale .mod
+			// copy of the same archive is cleared, read-only flag first, so the new .big is not
+			// shadowed by an old disabled one, and an existing image of the same name is removed
+			// before copying.
+			foreach(string file in fileList)
+			{
+				if(file.ToLower().EndsWith(".big") && File.Exists(GameDir + file.Replace(".big", ".mod")))
+				{
+					File.SetAttributes(GameDir + file.Replace(".big", ".mod"), FileAttributes.Normal);
+					File.Delete(GameDir + file.Replace(".big", ".mod"));
+				}
+				if(file.EndsWith(".jpg"))
+					File.Delete(GameDir + "\\" + file);
 			}
 			CopyFromZip(zipFilePath);
 		}
