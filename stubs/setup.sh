@@ -62,6 +62,14 @@ if ! (exec 3<>/dev/tcp/127.0.0.1/8088) 2>/dev/null; then
 	nohup /usr/bin/python3 "$root/stubs/metrics.py" 8088 "$S/metrics.log" > "$S/metrics.out" 2>&1 &
 fi
 
+# The printer: Debian's CUPS with its PDF printer as the default queue; jobs land in ~/PDF.
+pgrep -x cupsd >/dev/null || cupsd
+for i in $(seq 50); do lpstat -r >/dev/null 2>&1 && break; sleep 0.1; done
+if ! lpstat -p PDF >/dev/null 2>&1; then
+	lpadmin -p PDF -v cups-pdf:/ -E -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd
+	lpadmin -d PDF
+fi
+
 # Wait for both servers.
 for port in 21 8088; do
 	for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && continue 2; sleep 0.1; done

@@ -4,5 +4,8 @@
 set -eu
 cd "$(dirname "$0")/.."
 dotnet build ModToaster.slnx
+export MT_STANDINS=${MT_STANDINS:-/tmp/modtoaster}
 bash stubs/setup.sh
+# As the start command does: the desktop's browser and Notepad are the stand-ins.
+export BROWSER="$PWD/stubs/browser.sh" PATH="$PWD/stubs/bin:$PATH"
 dotnet test tests/ModToaster.Tests --no-build

@@ -58,6 +58,7 @@ namespace GUI
 		private MTMenuItem mtMenuItem_CleanGameDir;
 		private MTMenuItem mtMenuItem_ShowModManual;
 		private MTMenuItem mtMenuItem_ViewCCZHFilesList;
+		private MTMenuItem mtPrint;
 		private MTMenuItem mtRestoreCnC;
 		private MTMenuItem mtViewCleanedList;
 		private System.ComponentModel.IContainer components;
@@ -172,6 +173,7 @@ namespace GUI
 			this.mtMenuItem_Export = new GUI.MTMenuItem();
 			this.mtMenuItem_Delete = new GUI.MTMenuItem();
 			this.mtMenuItem_ViewCCZHFilesList = new GUI.MTMenuItem();
+			this.mtPrint = new GUI.MTMenuItem();
 			this.mtMenuItem_About = new GUI.MTMenuItem();
 			this.imageList_Button_Submit = new System.Windows.Forms.ImageList(this.components);
 			this.imageList_ProgressBar_Edges = new System.Windows.Forms.ImageList(this.components);
@@ -278,6 +280,7 @@ namespace GUI
 			this.mtDropDownMenu_Options.Controls.Add(this.mtMenuItem_Export);
 			this.mtDropDownMenu_Options.Controls.Add(this.mtMenuItem_Delete);
 			this.mtDropDownMenu_Options.Controls.Add(this.mtMenuItem_ViewCCZHFilesList);
+			this.mtDropDownMenu_Options.Controls.Add(this.mtPrint);
 			this.mtDropDownMenu_Options.Controls.Add(this.mtMenuItem_About);
 			this.mtDropDownMenu_Options.DisabledItemColor = System.Drawing.Color.FromArgb(209, 209, 218);
 			this.mtDropDownMenu_Options.ForeColor = System.Drawing.Color.White;
@@ -291,12 +294,13 @@ namespace GUI
                                                                            this.mtMenuItem_Export,
                                                                            this.mtMenuItem_Delete,
                                                                            this.mtMenuItem_ViewCCZHFilesList,
+                                                                           this.mtPrint,
                                                                            this.mtMenuItem_About};
 			this.mtDropDownMenu_Options.Name = "mtDropDownMenu_Options";
 			this.mtDropDownMenu_Options.OutlineColor = System.Drawing.Color.FromArgb(46, 46, 87);
 			this.mtDropDownMenu_Options.SelectedItemColor = System.Drawing.Color.FromArgb(0, 0, 50);
 			this.mtDropDownMenu_Options.SelectionLineColor = System.Drawing.Color.FromArgb(185, 199, 199);
-			this.mtDropDownMenu_Options.Size = new System.Drawing.Size(164, 168);
+			this.mtDropDownMenu_Options.Size = new System.Drawing.Size(164, 186);
 			this.mtDropDownMenu_Options.TabIndex = 12;
 			this.mtDropDownMenu_Options.Visible = false;
 			// 
@@ -440,12 +444,29 @@ namespace GUI
 			this.mtMenuItem_ViewCCZHFilesList.TabIndex = 5;
 			this.mtMenuItem_ViewCCZHFilesList.MTItemActivated += new MTEvent(this.mtMenuItem_ViewCCZHFilesList_MTItemActivated);
 			// 
+			// mtPrint
+			// 
+			this.mtPrint.Cursor = System.Windows.Forms.Cursors.Hand;
+			this.mtPrint.DisabledForeColor = System.Drawing.Color.FromArgb(209, 209, 218);
+			this.mtPrint.ItemEnabled = true;
+			this.mtPrint.Location = new System.Drawing.Point(3, 147);
+			this.mtPrint.MTText = "Print CCZH Files List";
+			this.mtPrint.Name = "mtPrint";
+			this.mtPrint.NormalBackColor = System.Drawing.Color.FromArgb(116, 116, 143);
+			this.mtPrint.NormalForeColor = System.Drawing.Color.White;
+			this.mtPrint.Selected = false;
+			this.mtPrint.SelectedBackColor = System.Drawing.SystemColors.ControlText;
+			this.mtPrint.SelectedForeColor = System.Drawing.SystemColors.Control;
+			this.mtPrint.Size = new System.Drawing.Size(138, 18);
+			this.mtPrint.TabIndex = 6;
+			this.mtPrint.MTItemActivated += new MTEvent(this.mtPrint_MTItemActivated);
+			// 
 			// mtMenuItem_About
 			// 
 			this.mtMenuItem_About.Cursor = System.Windows.Forms.Cursors.Hand;
 			this.mtMenuItem_About.DisabledForeColor = System.Drawing.Color.FromArgb(209, 209, 218);
 			this.mtMenuItem_About.ItemEnabled = true;
-			this.mtMenuItem_About.Location = new System.Drawing.Point(3, 147);
+			this.mtMenuItem_About.Location = new System.Drawing.Point(3, 165);
 			this.mtMenuItem_About.MTText = "About ModToaster 2";
 			this.mtMenuItem_About.Name = "mtMenuItem_About";
 			this.mtMenuItem_About.NormalBackColor = System.Drawing.Color.FromArgb(116, 116, 143);

@@ -205,10 +205,10 @@ namespace Logic
 				{
 					while ((line = reader.ReadLine()) != null)
 					{
-						// Names are lower-cased and trailing spaces trimmed; a ":files:" or
-						// ":folders:" line selects the section for the lines after it, and lines
-						// before any header are dropped.
-						line = line.ToLower().TrimEnd();
+						// Names are lower-cased, trailing spaces trimmed and written with this
+						// system's separator; a ":files:" or ":folders:" line selects the section
+						// for the lines after it, and lines before any header are dropped.
+						line = line.ToLower().TrimEnd().Replace('\\', Path.DirectorySeparatorChar);
 						if (line != "")
 						{
 							if (line == ":files:" || line == ":folders:")
@@ -238,6 +238,7 @@ namespace Logic
 				{
 					return false;
 				}
+				reader.Close();
 				// Only top-level folders are compared; subfolders are covered by the file scan
 				// below.
 				string[] dirs = Directory.GetDirectories(gameDir);
@@ -310,7 +311,7 @@ namespace Logic
 				{
 					while ((line = reader.ReadLine()) != null)
 					{
-						line = line.ToLower().TrimEnd();
+						line = line.ToLower().TrimEnd().Replace('\\', Path.DirectorySeparatorChar);
 						if (line != "")
 						{
 							if (line == ":files:" || line == ":folders:")
@@ -334,6 +335,7 @@ namespace Logic
 					}
 				}
 				catch {return;}
+				reader.Close();
 				string[] dirs = Directory.GetDirectories(gameDir);
 				foreach (string dirFull in dirs)
 				{
@@ -353,8 +355,8 @@ namespace Logic
 						{
 							// A folder is copied and then deleted, so the original is kept if the
 							// copy throws.
-							FileSystem.CopyDirectory(dir, tempDir + dir.Substring(dir.LastIndexOf('\\') + 1));
-							Directory.Delete(dir, true);
+							FileSystem.CopyDirectory(dirFull, tempDir + Path.GetFileName(dirFull));
+							Directory.Delete(dirFull, true);
 						}
 						catch(Exception e)
 						{
@@ -386,10 +388,11 @@ namespace Logic
 							{
 								try
 								{
-									// Only the file name is kept, so files of the same name from
-									// different subfolders collide and the later move fails and is
-									// skipped.
-									File.Move(file, tempDir + file.Substring(file.LastIndexOf('\\') + 1));
+									// The path under the game folder is kept, so that Restore puts the
+									// file back where it was.
+									string target = tempDir + fileName.Substring(gameDir.Length);
+									Directory.CreateDirectory(Path.GetDirectoryName(target));
+									File.Move(fileName, target);
 								}
 								catch(Exception e)
 								{

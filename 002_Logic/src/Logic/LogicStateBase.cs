@@ -456,7 +456,7 @@ namespace Logic
 				System.IO.File.Copy(path, path.Replace(".lst", ".txt"), true);
 				Process p = new Process();
 				ProcessStartInfo pStartInfo   = new  ProcessStartInfo("notepad.exe"
-					, path.Replace(".lst", ".txt"));
+					, "\"" + path.Replace(".lst", ".txt") + "\"");
 
 				p.StartInfo = pStartInfo;
 				try
@@ -478,7 +478,7 @@ namespace Logic
 
 		public void ViewRelocatedFilesList()
 		{
-		
+			ShowCleanedList();
 		}
 		
 
