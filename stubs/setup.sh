@@ -17,7 +17,10 @@ reg() { # reg KEY NAME VALUE ...
 
 # The games: each exe is the stand-in of stubs/game.
 game=$root/stubs/game/bin/game.exe
-mkdir -p "$S/zh/Data/Scripts" "$S/zh/Data/INI" "$S/ut2004/System" "$S/bf2/mods"
+mkdir -p "$S/zh/Data/Scripts" "$S/zh/Data/INI" "$S/ut2004/system" "$S/bf2/mods"
+# The UT2004 state joins "System" to the game folder but records its files lower-cased, as a
+# Windows file system would not mind: both names lead to the one folder here.
+[ -e "$S/ut2004/System" ] || ln -s system "$S/ut2004/System"
 cp "$game" "$S/zh/generals.exe"
 cp "$game" "$S/ut2004/System/UT2004.exe"
 cp "$game" "$S/bf2/BF2.exe"
@@ -33,7 +36,7 @@ reg 'SOFTWARE\Electronic Arts\EA Games\Battlefield 2' InstallDir "$S/bf2/"
 # The FTP server's data: per game folder its catalogue (written by the program's own
 # IndexFileHandler), game.lst and the mod zips, made from the text in stubs/ftp.
 ftp=$S/ftp
-for g in "generals:ModToaster Generals MODS:cncgenerals.mi"; do
+for g in "generals:ModToaster Generals MODS:cncgenerals.mi" "ut2004:ModToaster UT2004 MODS:unrealtournament.mi" "bf2:ModToaster Battlefield MODS:battlefield.mi"; do
 	IFS=: read -r src dir mi <<<"$g"
 	[ -d "$root/stubs/ftp/$src" ] || continue
 	mkdir -p "$ftp/$dir"

@@ -48,6 +48,11 @@ namespace GUI
 		private MTSingleStateButton mtSingleStateButton_MinimizeWindow;
 		private MTSingleStateButton mtSingleStateButton_CloseWindow;
 		private MTMultiStateButton mtMultiStateButton1;
+		private MTMultiStateButton mtMultiStateButton_SelectGame;
+		private MTDropDownMenu mtDropDownMenu_SelectGame;
+		private MTMenuItem mtMenuItem_CnCGenerals;
+		private MTMenuItem mtMenuItem_UnrealTournament;
+		private MTMenuItem mtMenuItem_Battlefield;
 		public System.Windows.Forms.ImageList imageList_Button_Help;
 		private MTMultiStateButton mtMultiStateButton_Help;
 		private MTMultiStateButton mtMultiStateButton_PlayNow;
@@ -182,12 +187,18 @@ namespace GUI
 			this.mtSingleStateButton_MinimizeWindow = new GUI.MTSingleStateButton();
 			this.mtSingleStateButton_CloseWindow = new GUI.MTSingleStateButton();
 			this.mtMultiStateButton1 = new GUI.MTMultiStateButton();
+			this.mtMultiStateButton_SelectGame = new GUI.MTMultiStateButton();
+			this.mtDropDownMenu_SelectGame = new GUI.MTDropDownMenu();
+			this.mtMenuItem_CnCGenerals = new GUI.MTMenuItem();
+			this.mtMenuItem_UnrealTournament = new GUI.MTMenuItem();
+			this.mtMenuItem_Battlefield = new GUI.MTMenuItem();
 			this.imageList_Button_Help = new System.Windows.Forms.ImageList(this.components);
 			this.mtMultiStateButton_Help = new GUI.MTMultiStateButton();
 			this.mtMultiStateButton_PlayNow = new GUI.MTMultiStateButton();
 			this.mtMultiStateButton_CheckForUpdates = new GUI.MTMultiStateButton();
 			this.mtMultiStateButton_VisitModWebsite = new GUI.MTMultiStateButton();
 			this.mtDropDownMenu_Options.SuspendLayout();
+			this.mtDropDownMenu_SelectGame.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// pictureBox_Background
@@ -538,6 +549,88 @@ namespace GUI
 			this.mtMultiStateButton1.TabIndex = 15;
 			this.mtMultiStateButton1.MTClick += new MTEvent(this.mtMultiStateButton_Options_MTClick);
 			// 
+			// mtMultiStateButton_SelectGame
+			// 
+			this.mtMultiStateButton_SelectGame.BackColor = System.Drawing.SystemColors.ActiveCaption;
+			this.mtMultiStateButton_SelectGame.ImageList = this.imageList_Button_SelectGame;
+			this.mtMultiStateButton_SelectGame.Location = new System.Drawing.Point(12, 7);
+			this.mtMultiStateButton_SelectGame.Name = "mtMultiStateButton_SelectGame";
+			this.mtMultiStateButton_SelectGame.Size = new System.Drawing.Size(125, 26);
+			this.mtMultiStateButton_SelectGame.TabIndex = 20;
+			this.mtMultiStateButton_SelectGame.MTClick += new MTEvent(this.mtMultiStateButton_SelectGame_MTClick);
+			// 
+			// mtDropDownMenu_SelectGame
+			// 
+			this.mtDropDownMenu_SelectGame.BackColor = System.Drawing.Color.FromArgb(116, 116, 143);
+			this.mtDropDownMenu_SelectGame.Controls.Add(this.mtMenuItem_CnCGenerals);
+			this.mtDropDownMenu_SelectGame.Controls.Add(this.mtMenuItem_UnrealTournament);
+			this.mtDropDownMenu_SelectGame.Controls.Add(this.mtMenuItem_Battlefield);
+			this.mtDropDownMenu_SelectGame.DisabledItemColor = System.Drawing.Color.FromArgb(209, 209, 218);
+			this.mtDropDownMenu_SelectGame.ForeColor = System.Drawing.Color.White;
+			this.mtDropDownMenu_SelectGame.Location = new System.Drawing.Point(13, 32);
+			this.mtDropDownMenu_SelectGame.MTItems = new GUI.MTMenuItem[] {
+                                                                           this.mtMenuItem_CnCGenerals,
+                                                                           this.mtMenuItem_UnrealTournament,
+                                                                           this.mtMenuItem_Battlefield};
+			this.mtDropDownMenu_SelectGame.Name = "mtDropDownMenu_SelectGame";
+			this.mtDropDownMenu_SelectGame.OutlineColor = System.Drawing.Color.FromArgb(46, 46, 87);
+			this.mtDropDownMenu_SelectGame.SelectedItemColor = System.Drawing.Color.FromArgb(0, 0, 50);
+			this.mtDropDownMenu_SelectGame.SelectionLineColor = System.Drawing.Color.FromArgb(185, 199, 199);
+			this.mtDropDownMenu_SelectGame.Size = new System.Drawing.Size(164, 60);
+			this.mtDropDownMenu_SelectGame.TabIndex = 21;
+			this.mtDropDownMenu_SelectGame.Visible = false;
+			// 
+			// mtMenuItem_CnCGenerals
+			// 
+			this.mtMenuItem_CnCGenerals.Cursor = System.Windows.Forms.Cursors.Hand;
+			this.mtMenuItem_CnCGenerals.DisabledForeColor = System.Drawing.Color.FromArgb(209, 209, 218);
+			this.mtMenuItem_CnCGenerals.ItemEnabled = true;
+			this.mtMenuItem_CnCGenerals.Location = new System.Drawing.Point(3, 3);
+			this.mtMenuItem_CnCGenerals.MTText = "C&&C Generals : Zero Hour";
+			this.mtMenuItem_CnCGenerals.Name = "mtMenuItem_CnCGenerals";
+			this.mtMenuItem_CnCGenerals.NormalBackColor = System.Drawing.Color.FromArgb(116, 116, 143);
+			this.mtMenuItem_CnCGenerals.NormalForeColor = System.Drawing.Color.White;
+			this.mtMenuItem_CnCGenerals.Selected = false;
+			this.mtMenuItem_CnCGenerals.SelectedBackColor = System.Drawing.SystemColors.ControlText;
+			this.mtMenuItem_CnCGenerals.SelectedForeColor = System.Drawing.SystemColors.Control;
+			this.mtMenuItem_CnCGenerals.Size = new System.Drawing.Size(138, 18);
+			this.mtMenuItem_CnCGenerals.TabIndex = 0;
+			this.mtMenuItem_CnCGenerals.MTItemActivated += new MTEvent(this.mtMenuItem_CnCGenerals_MTItemActivated);
+			// 
+			// mtMenuItem_UnrealTournament
+			// 
+			this.mtMenuItem_UnrealTournament.Cursor = System.Windows.Forms.Cursors.Hand;
+			this.mtMenuItem_UnrealTournament.DisabledForeColor = System.Drawing.Color.FromArgb(209, 209, 218);
+			this.mtMenuItem_UnrealTournament.ItemEnabled = true;
+			this.mtMenuItem_UnrealTournament.Location = new System.Drawing.Point(3, 21);
+			this.mtMenuItem_UnrealTournament.MTText = "Unreal Tournament 2004";
+			this.mtMenuItem_UnrealTournament.Name = "mtMenuItem_UnrealTournament";
+			this.mtMenuItem_UnrealTournament.NormalBackColor = System.Drawing.Color.FromArgb(116, 116, 143);
+			this.mtMenuItem_UnrealTournament.NormalForeColor = System.Drawing.Color.White;
+			this.mtMenuItem_UnrealTournament.Selected = false;
+			this.mtMenuItem_UnrealTournament.SelectedBackColor = System.Drawing.SystemColors.ControlText;
+			this.mtMenuItem_UnrealTournament.SelectedForeColor = System.Drawing.SystemColors.Control;
+			this.mtMenuItem_UnrealTournament.Size = new System.Drawing.Size(138, 18);
+			this.mtMenuItem_UnrealTournament.TabIndex = 1;
+			this.mtMenuItem_UnrealTournament.MTItemActivated += new MTEvent(this.mtMenuItem_UnrealTournament_MTItemActivated);
+			// 
+			// mtMenuItem_Battlefield
+			// 
+			this.mtMenuItem_Battlefield.Cursor = System.Windows.Forms.Cursors.Hand;
+			this.mtMenuItem_Battlefield.DisabledForeColor = System.Drawing.Color.FromArgb(209, 209, 218);
+			this.mtMenuItem_Battlefield.ItemEnabled = true;
+			this.mtMenuItem_Battlefield.Location = new System.Drawing.Point(3, 39);
+			this.mtMenuItem_Battlefield.MTText = "Battlefield 2";
+			this.mtMenuItem_Battlefield.Name = "mtMenuItem_Battlefield";
+			this.mtMenuItem_Battlefield.NormalBackColor = System.Drawing.Color.FromArgb(116, 116, 143);
+			this.mtMenuItem_Battlefield.NormalForeColor = System.Drawing.Color.White;
+			this.mtMenuItem_Battlefield.Selected = false;
+			this.mtMenuItem_Battlefield.SelectedBackColor = System.Drawing.SystemColors.ControlText;
+			this.mtMenuItem_Battlefield.SelectedForeColor = System.Drawing.SystemColors.Control;
+			this.mtMenuItem_Battlefield.Size = new System.Drawing.Size(138, 18);
+			this.mtMenuItem_Battlefield.TabIndex = 2;
+			this.mtMenuItem_Battlefield.MTItemActivated += new MTEvent(this.mtMenuItem_Battlefield_MTItemActivated);
+			// 
 			// imageList_Button_Help
 			// 
 			this.imageList_Button_Help.ColorDepth = System.Windows.Forms.ColorDepth.Depth32Bit;
@@ -590,11 +683,13 @@ namespace GUI
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.BackColor = System.Drawing.SystemColors.Control;
 			this.ClientSize = new System.Drawing.Size(240, 625);
+			this.Controls.Add(this.mtDropDownMenu_SelectGame);
 			this.Controls.Add(this.mtMultiStateButton_VisitModWebsite);
 			this.Controls.Add(this.mtMultiStateButton_CheckForUpdates);
 			this.Controls.Add(this.mtMultiStateButton_PlayNow);
 			this.Controls.Add(this.mtMultiStateButton_Help);
 			this.Controls.Add(this.mtMultiStateButton1);
+			this.Controls.Add(this.mtMultiStateButton_SelectGame);
 			this.Controls.Add(this.mtSingleStateButton_MinimizeWindow);
 			this.Controls.Add(this.mtSingleStateButton_CloseWindow);
 			this.Controls.Add(this.mtDropDownMenu_Options);
@@ -612,6 +707,7 @@ namespace GUI
 			this.Load += new System.EventHandler(this.MTMainForm_Load);
 			this.Move += new System.EventHandler(this.MTMainForm_Move);
 			this.mtDropDownMenu_Options.ResumeLayout(false);
+			this.mtDropDownMenu_SelectGame.ResumeLayout(false);
 			this.ResumeLayout(false);
 
 		}
@@ -975,6 +1071,7 @@ namespace GUI
 
 		private void mtMultiStateButton_SelectGame_MTClick(object sender, System.EventArgs e)
 		{
+			mtDropDownMenu_SelectGame.ShowMenu();
 		}
 
 		// Export mod to zip file

@@ -61,8 +61,10 @@ namespace Logic
 				MessageBox.Show(ex.Message, "Error in config file/nState Control", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 
-			// Only the CnCGenerals state is built here, and it is the starting state.
+			// A state is built for each game; the CnCGenerals state is the starting state.
 			logicStateCnCGenerals = new CnCGeneralsState();
+			logicStateUnrealTournament = new UnrealTournamentState();
+			logicStateBattlefield = new BattlefieldState();
 			currentState = logicStateCnCGenerals;
 		}
 		#endregion

@@ -407,7 +407,7 @@ namespace Logic
 				// The trailing separator keeps "...\A" from matching a sibling "...\AB". For
 				// example, the base C:\G\System\M\ with the entry ..\x resolves outside the folder
 				// and returns false.
-				string baseFull = Path.GetFullPath(folder).TrimEnd('\\', '/') + @"\";
+				string baseFull = Path.GetFullPath(folder).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
 				string entryFull = Path.GetFullPath(Path.Combine(baseFull, entryName));
 				// The comparison ignores case to match the case-insensitive Windows file system.
 				return entryFull.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase);
