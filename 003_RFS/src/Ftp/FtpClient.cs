@@ -4,6 +4,8 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Collections;
+using System.Text.RegularExpressions;
 
 
 namespace Ftp
@@ -775,6 +777,8 @@ namespace Ftp
 			try
 			{	
 				if (!loggedin) Login();
+				// Servers answer SIZE in binary mode only.
+				BinaryMode = true;
 				
 				fileName = fileName.Substring(fileName.LastIndexOf("\\")+1);				
 				
@@ -805,9 +809,54 @@ namespace Ftp
 		}
 
 
+		/// <summary>
+		/// Lists the names in the current remote folder that match the mask as a Windows folder
+		/// listing matches them: "*" any run of characters, "?" one character, "*.*" every name.
+		/// Returns null when the server refuses the listing.
+		/// </summary>
 		public string[] GetFileList(string mask)
  	        {
-		        return null;
+			if (!loggedin) Login();
+
+			Socket socketToClient = null;
+			try
+			{
+				socketToClient = createDataSocket();
+			}
+			catch (Exception ex)
+			{
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Faild to create data socket\n" + ex.Message, mask));
+				return null;
+			}
+
+			// The server lists the whole folder; the mask is applied here.
+			sendCommand("NLST");
+			if (resultCode != 150 && resultCode != 125)
+			{
+				socketToClient.Close();
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to list " + remotePath, mask));
+				return null;
+			}
+
+			string list = "";
+			while ((bytes = socketToClient.Receive(buffer, buffer.Length, 0)) > 0)
+			{
+				list += ASCII.GetString(buffer, 0, bytes);
+			}
+			socketToClient.Close();
+			readResponse();
+
+			string pattern = "^" + Regex.Escape(mask == "*.*" ? "*" : mask).Replace("\\*", ".*").Replace("\\?", ".") + "$";
+			ArrayList names = new ArrayList();
+			foreach (string line in list.Split('\n'))
+			{
+				string name = line.TrimEnd('\r');
+				if (name.Length > 0 && Regex.IsMatch(name, pattern, RegexOptions.IgnoreCase))
+				{
+					names.Add(name);
+				}
+			}
+			return (string[])names.ToArray(typeof(string));
 		}
 
 
@@ -816,9 +865,93 @@ namespace Ftp
 			return Upload(fileName, false);
 		}
 
+		/// <summary>
+		/// Stores a local file under its own name in the current remote folder. With resume set,
+		/// it goes on from the size of the remote copy. Returns 0 on success, -4 when the local
+		/// file is missing and -5 when the transfer fails.
+		/// </summary>
 		public int Upload(string fileName, bool resume)
 		{
-				return 0;
+			if (!File.Exists(fileName))
+			{
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("File: " + fileName + " does not exist", fileName));
+				return -4;
+			}
+
+			if (!loggedin) Login();
+
+			string remFileName = Path.GetFileName(fileName);
+			BinaryMode = true;
+
+			long startPos = 0;
+			if (resume)
+			{
+				try
+				{
+					startPos = GetFileSize(remFileName);
+				}
+				catch
+				{
+					// No remote copy yet: the upload starts at the beginning.
+					startPos = 0;
+				}
+			}
+
+			Socket socketToClient = null;
+			try
+			{
+				socketToClient = createDataSocket();
+			}
+			catch (Exception ex)
+			{
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Faild to create data socket\n" + ex.Message, fileName));
+				return -5;
+			}
+
+			// REST asks the server to write from the remote size on; without a 350 reply the
+			// whole file is sent again.
+			if (startPos > 0)
+			{
+				sendCommand("REST " + startPos);
+				if (resultCode != 350) startPos = 0;
+			}
+
+			sendCommand("STOR " + remFileName);
+			if (resultCode != 150 && resultCode != 125)
+			{
+				socketToClient.Close();
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to upload " + remFileName, fileName));
+				return -5;
+			}
+
+			FileStream input = File.OpenRead(fileName);
+			long fileSize = input.Length;
+			input.Seek(startPos, SeekOrigin.Begin);
+			while ((bytes = input.Read(buffer, 0, buffer.Length)) > 0)
+			{
+				if (_bTerminate)
+				{
+					input.Close();
+					socketToClient.Close();
+					readResponse();
+					FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Idle, "Interrupted by user.", remFileName, fileSize, -1, false));
+					return -5;
+				}
+				socketToClient.Send(buffer, bytes, 0);
+				FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Transfering, "Transferring", remFileName, fileSize, input.Position, true));
+			}
+			input.Close();
+			socketToClient.Close();
+
+			// The transfer-complete reply comes once the data connection is closed.
+			readResponse();
+			if (resultCode != 226 && resultCode != 250)
+			{
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to upload " + remFileName, fileName));
+				return -5;
+			}
+			FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Idle, "Uploaded", remFileName, fileSize, fileSize, true));
+			return 0;
 		}  // END OF UPLOAD
 
 			
@@ -827,31 +960,122 @@ namespace Ftp
 			return UploadDirectory(path,recurse,"*.*");
 		}
 		
+		/// <summary>
+		/// Uploads the folder's files that match the mask into a remote folder of the same name
+		/// under the current one, made when missing, and its subfolders the same way when recurse
+		/// is set. Returns 0 when every file went up, else -10.
+		/// </summary>
 		public int UploadDirectory(string path, bool recurse, string mask)
 		{
-			return 0;
+			if (!Directory.Exists(path))
+			{
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Folder: " + path + " does not exist", path));
+				return -10;
+			}
+
+			if (!loggedin) Login();
+
+			string dirName = Path.GetFileName(path.TrimEnd('\\', '/'));
+			if (ChangeDir(dirName) != 0)
+			{
+				if (MakeDir(dirName) != 0 || ChangeDir(dirName) != 0)
+				{
+					return -10;
+				}
+			}
+
+			int failed = 0;
+			foreach (string file in Directory.GetFiles(path, mask))
+			{
+				if (Upload(file, false) != 0) failed = -10;
+			}
+			if (recurse)
+			{
+				foreach (string dir in Directory.GetDirectories(path))
+				{
+					if (UploadDirectory(dir, true, mask) != 0) failed = -10;
+				}
+			}
+
+			ChangeDir("..");
+			return failed;
 		}
 
+		/// <summary>
+		/// Returns 0 when the server deleted the file, else -6.
+		/// </summary>
 		public int DeleteFile(string fileName)
 		{
+			if (!loggedin) Login();
+
+			sendCommand("DELE " + fileName);
+			if (resultCode != 250)
+			{
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to delete " + fileName, fileName));
+				return -6;
+			}
 			return 0;
 		}
 
+		/// <summary>
+		/// With overwrite set, an existing file of the new name is deleted first. Returns 0 on
+		/// success, else -7.
+		/// </summary>
 		public int RenameFile(string oldFileName, string newFileName, bool overwrite)
 		{
+			if (!loggedin) Login();
+
+			if (overwrite)
+			{
+				// A missing target only gets a refusal, which does not matter here.
+				sendCommand("DELE " + newFileName);
+			}
+
+			sendCommand("RNFR " + oldFileName);
+			if (resultCode != 350)
+			{
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to rename " + oldFileName, oldFileName));
+				return -7;
+			}
+			sendCommand("RNTO " + newFileName);
+			if (resultCode != 250)
+			{
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to rename " + oldFileName + " to " + newFileName, oldFileName));
+				return -7;
+			}
 			return 0;
 		}
 
+		/// <summary>
+		/// Returns 0 when the server made the folder, else -8.
+		/// </summary>
 		public int MakeDir(string dirName)
 		{
+			if (!loggedin) Login();
+
+			sendCommand("MKD " + dirName);
+			if (resultCode != 257)
+			{
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to make folder " + dirName, dirName));
+				return -8;
+			}
 			return 0;
 		}
 
+		/// <summary>
+		/// Returns 0 when the server removed the folder, else -9.
+		/// </summary>
 		public int RemoveDir(string dirName)
 		{
+			if (!loggedin) Login();
 
-                          return 0;
-
+			sendCommand("RMD " + dirName);
+			if (resultCode != 250)
+			{
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to remove folder " + dirName, dirName));
+				return -9;
+			}
+			return 0;
 		}
 
 		
@@ -1026,6 +1250,7 @@ namespace Ftp
 
 		public delegate int CloseCallback();
 		public delegate long DownloadFileCallback(string remFileName, string locFileName, bool resume);
+		public delegate int UploadFileCallback(string fileName, bool resume);
 		public delegate int LoginCallback();		
 	}	
 }

@@ -80,7 +80,16 @@ namespace RFS
     }
     private void AsyncCopyToCB(IAsyncResult ar)
     {
-      
+      try
+      {
+        FtpClient.UploadFileCallback caller  = (FtpClient.UploadFileCallback)(((System.Runtime.Remoting.Messaging.AsyncResult)ar).AsyncDelegate);
+        caller.EndInvoke(ar);
+      }
+      catch(Exception x)
+      {
+        //Tell the user
+        ErrorEventHandler(this,new RFSErrorArgs("Failed to upload file to the server\n"+x.Message,"Unknown file"));
+      }
     }
     private void AsyncRenameCB(IAsyncResult ar)
     {
@@ -154,6 +163,9 @@ namespace RFS
 
     public override void CopyToRFS(string filePath)
     {
+      // upload to the server's current folder
+      FtpClient.UploadFileCallback upload = new FtpClient.UploadFileCallback(_fc.Upload);
+      upload.BeginInvoke(filePath,false,new AsyncCallback(this.AsyncCopyToCB),null);
     }
 
     public override void CopyFromRFS(string remFileName,string targetDirectory,bool resume)
@@ -169,12 +181,12 @@ namespace RFS
 
     public override string[] GetFiles()
     {
-      return null;
+      return _fc.GetFileList();
     }
 
     public override long GetFileSize(string fileName)
     {
-      return 0;
+      return _fc.GetFileSize(fileName);
     }
 
     public override bool LastFile
