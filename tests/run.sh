@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds the parts, the stand-ins and the tests, sets the stand-ins up (stubs/setup.sh) and runs
-# the tests. Run it as the README says: MONO_IOMAP=all xvfb-run -a bash tests/run.sh
+# the tests. Run it as the README says: MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x1024x24" bash tests/run.sh
 set -eu
 cd "$(dirname "$0")/.."
 dotnet build ModToaster.slnx

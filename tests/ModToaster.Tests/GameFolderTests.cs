@@ -102,7 +102,7 @@ namespace ModToaster.Tests
 		[Fact]
 		public void PrintSendsAJobToThePrinter()
 		{
-			string pdf = System.Environment.GetEnvironmentVariable("HOME") + "/PDF";
+			string pdf = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "/PDF";
 			int before = Directory.Exists(pdf) ? Directory.GetFiles(pdf).Length : 0;
 			_state.PrintList();
 			for (int i = 0; i < 100 && (!Directory.Exists(pdf) || Directory.GetFiles(pdf).Length == before); i++)
