@@ -8,7 +8,7 @@ cd "$root"
 [ -f install/ModToaster.exe ] || dotnet build ModToaster.slnx
 export MONO_IOMAP=all MT_STANDINS=${MT_STANDINS:-/tmp/modtoaster}
 bash stubs/setup.sh
-export BROWSER="$root/stubs/browser.sh" PATH="$root/stubs/bin:$PATH"
+export BROWSER="$root/stubs/browser.sh" PATH="$root/stubs/notepad:$PATH"
 cd install
 if [ "$(csharp -e 'Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Brivivia\ModToaster") != null')" != true ]; then
 	mono InstallHost.exe install

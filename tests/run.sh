@@ -7,5 +7,5 @@ dotnet build ModToaster.slnx
 export MT_STANDINS=${MT_STANDINS:-/tmp/modtoaster}
 bash stubs/setup.sh
 # As the start command does: the desktop's browser and Notepad are the stand-ins.
-export BROWSER="$PWD/stubs/browser.sh" PATH="$PWD/stubs/bin:$PATH"
+export BROWSER="$PWD/stubs/browser.sh" PATH="$PWD/stubs/notepad:$PATH"
 dotnet test tests/ModToaster.Tests --no-build
