@@ -115,7 +115,7 @@ namespace RFS
 
     /// <summary>
     /// Maps FTP client states onto the progress events of the base class. Connecting and
-    /// Authorizing are reported as the Loading and Unloading creation stages, and Disconnecting as
+    /// Authorizing are reported as the Check and Assign creation stages, and Disconnecting as
     /// a finished download. Any other state raises no event.
     /// </summary>
     private void FtpClientStatusHandler(object sender,FtpClientEventArgs e)
