@@ -744,7 +744,10 @@ namespace GUI
 				// process by its Id.
 				if (p.Id != currentProcess.Id)
 				{
-					if (p.ProcessName == "ModToaster") 
+					// A process that ends while the list is walked has no name to read: it is skipped.
+					string name;
+					try { name = p.ProcessName; } catch (InvalidOperationException) { continue; }
+					if (name == "ModToaster") 
 					{	
 						MTDialogs.MessageBox("ModToaster already running!","Error");
 						return;
