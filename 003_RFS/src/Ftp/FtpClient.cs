@@ -1006,15 +1006,7 @@ namespace Ftp
 		/// </summary>
 		public int DeleteFile(string fileName)
 		{
-			if (!loggedin) Login();
-
-			sendCommand("DELE " + fileName);
-			if (resultCode != 250)
-			{
-				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to delete " + fileName, fileName));
-				return -6;
-			}
-			return 0;
+			return commandAccepted("DELE " + fileName, 250, "Failed to delete " + fileName, fileName) ? 0 : -6;
 		}
 
 		/// <summary>
@@ -1031,16 +1023,9 @@ namespace Ftp
 				sendCommand("DELE " + newFileName);
 			}
 
-			sendCommand("RNFR " + oldFileName);
-			if (resultCode != 350)
+			if (!commandAccepted("RNFR " + oldFileName, 350, "Failed to rename " + oldFileName, oldFileName)
+				|| !commandAccepted("RNTO " + newFileName, 250, "Failed to rename " + oldFileName + " to " + newFileName, oldFileName))
 			{
-				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to rename " + oldFileName, oldFileName));
-				return -7;
-			}
-			sendCommand("RNTO " + newFileName);
-			if (resultCode != 250)
-			{
-				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to rename " + oldFileName + " to " + newFileName, oldFileName));
 				return -7;
 			}
 			return 0;
@@ -1051,15 +1036,7 @@ namespace Ftp
 		/// </summary>
 		public int MakeDir(string dirName)
 		{
-			if (!loggedin) Login();
-
-			sendCommand("MKD " + dirName);
-			if (resultCode != 257)
-			{
-				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to make folder " + dirName, dirName));
-				return -8;
-			}
-			return 0;
+			return commandAccepted("MKD " + dirName, 257, "Failed to make folder " + dirName, dirName) ? 0 : -8;
 		}
 
 		/// <summary>
@@ -1067,15 +1044,24 @@ namespace Ftp
 		/// </summary>
 		public int RemoveDir(string dirName)
 		{
+			return commandAccepted("RMD " + dirName, 250, "Failed to remove folder " + dirName, dirName) ? 0 : -9;
+		}
+
+		/// <summary>
+		/// Sends a command that needs no data connection, logging in first when needed; a reply
+		/// other than the expected code is reported through the error event.
+		/// </summary>
+		private bool commandAccepted(string command, int expectedCode, string failure, string fileName)
+		{
 			if (!loggedin) Login();
 
-			sendCommand("RMD " + dirName);
-			if (resultCode != 250)
+			sendCommand(command);
+			if (resultCode != expectedCode)
 			{
-				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to remove folder " + dirName, dirName));
-				return -9;
+				FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs(failure, fileName));
+				return false;
 			}
-			return 0;
+			return true;
 		}
 
 		
