@@ -100,14 +100,42 @@ namespace ModToaster.Tests
 		}
 
 		[Fact]
-		public void PrintSendsAJobToThePrinter()
+		public void PrintPutsTheListsLinesOnPagesOneAfterAnother()
 		{
+			// Long enough to go on to a second page.
+			ListTheGameFolder(Enumerable.Range(1, 80).Select(i => "extra" + i + ".txt").ToArray());
 			string pdf = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "/PDF";
-			int before = Directory.Exists(pdf) ? Directory.GetFiles(pdf).Length : 0;
+			string[] before = Directory.Exists(pdf) ? Directory.GetFiles(pdf) : new string[0];
 			_state.PrintList();
-			for (int i = 0; i < 100 && (!Directory.Exists(pdf) || Directory.GetFiles(pdf).Length == before); i++)
+			string text = null;
+			for (int i = 0; i < 100 && text == null; i++)
+			{
 				System.Threading.Thread.Sleep(100);
-			Assert.Equal(before + 1, Directory.GetFiles(pdf).Length);
+				string printed = Directory.Exists(pdf) ? Directory.GetFiles(pdf).Except(before).FirstOrDefault() : null;
+				if (printed != null)
+					text = PdfText(printed);
+			}
+			Assert.NotNull(text);
+			string[] pages = text.Split('\f').Where(p => p.Trim() != "").ToArray();
+			Assert.Equal(2, pages.Length);
+			string[] printedLines = string.Join("\n", pages).Split('\n').Select(l => l.Trim()).Where(l => l != "").ToArray();
+			Assert.Equal(File.ReadAllLines(List), printedLines);
+		}
+
+		/// <summary>The PDF's text by poppler's pdftotext, or null while the file is not complete.</summary>
+		static string PdfText(string pdf)
+		{
+			var run = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+			string text = run.StandardOutput.ReadToEnd();
+			run.WaitForExit();
+			return run.ExitCode == 0 ? text : null;
+		}
+
+		[Fact]
+		public void PrintWithoutAListThrowsForTheCallersAnswer()
+		{
+			File.Delete(List);
+			Assert.Throws<FileNotFoundException>(() => _state.PrintList());
 		}
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Net;
+using System.Drawing;
 using System.Drawing.Printing;
 
 namespace Logic
@@ -14,6 +15,7 @@ namespace Logic
 	public class CnCGeneralsState: LogicStateBase
 	{
 		private string _gameDir;
+		private TextReader _printReader;
 
 		private readonly string _modsIndexFile = "cncgenerals.mi";
 		private readonly string _installedModsDataFile = "cncgenerals.md";
@@ -495,14 +497,44 @@ namespace Logic
 		}
 
 		/// <summary>
-		/// Only the document name is set; no PrintPage handler is attached here.
+		/// Prints the lines of game.lst in the MT folder; a missing list or a printer failure throws.
 		/// </summary>
 		public override void PrintList()
 		{
 			PrintDocument pd = new PrintDocument();
 			string mtDir = Environment.Settings.Instance.GetMtPath();
 			pd.DocumentName = mtDir + "\\game.lst";
-			pd.Print();
+			_printReader = new StreamReader(pd.DocumentName);
+			pd.PrintPage += new PrintPageEventHandler(PrintListPage);
+			try
+			{
+				pd.Print();
+			}
+			finally
+			{
+				_printReader.Close();
+			}
+		}
+
+		/// <summary>
+		/// Draws the list's lines one under another inside the page's margins; what does not fit
+		/// goes on the next page.
+		/// </summary>
+		private void PrintListPage(object sender, PrintPageEventArgs e)
+		{
+			// Drawn in points; the margins are given in hundredths of an inch.
+			e.Graphics.PageUnit = GraphicsUnit.Point;
+			Font font = new Font("Consolas", 10);
+			float lineHeight = font.GetHeight(e.Graphics);
+			float y = e.MarginBounds.Top * 0.72f;
+			string line;
+			while (y + lineHeight <= e.MarginBounds.Bottom * 0.72f && (line = _printReader.ReadLine()) != null)
+			{
+				e.Graphics.DrawString(line, font, Brushes.Black, e.MarginBounds.Left * 0.72f, y);
+				y += lineHeight;
+			}
+			e.HasMorePages = _printReader.Peek() != -1;
+			font.Dispose();
 		}
 
 		/// <summary>
