@@ -34,14 +34,16 @@ reg 'SOFTWARE\Unreal Technology\Installed Apps\UT2004' Folder "$S/ut2004" Versio
 reg 'SOFTWARE\Electronic Arts\EA Games\Battlefield 2' InstallDir "$S/bf2/"
 
 # The FTP server's data: per game folder its catalogue (written by the program's own
-# IndexFileHandler), game.lst and the mod zips, made from the text in stubs/ftp.
+# IndexFileHandler), game.lst and the mod zips, made from the text in stubs/ftp. Every game's
+# check for updates fetches game.lst into the one install\game.lst, which only the Zero Hour
+# state reads: each folder serves Zero Hour's list.
 ftp=$S/ftp
 for g in "generals:ModToaster Generals MODS:cncgenerals.mi" "ut2004:ModToaster UT2004 MODS:unrealtournament.mi" "bf2:ModToaster Battlefield MODS:battlefield.mi"; do
 	IFS=: read -r src dir mi <<<"$g"
 	[ -d "$root/stubs/ftp/$src" ] || continue
 	mkdir -p "$ftp/$dir"
 	ln -sfn "$dir" "$ftp/$dir\\"
-	cp "$root/stubs/ftp/$src/game.lst" "$ftp/$dir/game.lst"
+	cp "$root/stubs/ftp/generals/game.lst" "$ftp/$dir/game.lst"
 	code="var h = new Mods.IndexFileHandler(\"$ftp/$dir/$mi\", true);"
 	while IFS='|' read -r name zip url; do
 		code="$code h.Add(new Mods.IndexNode(\"$name\", \"$zip\", \"$url\"));"
