@@ -46,7 +46,7 @@ namespace ModToaster.Tests
 		{
 			using (StateEvents events = new StateEvents())
 			{
-				state.Import(Zip.Make(_dir + "/gmod.zip", "gmod.u", "package", "sub/gmod.ini", "settings"), "gmod");
+				state.Import(Zip.Make(_dir + "/gmod.zip", "gmod.u", "package", "sub/gmod.ini", "settings", "sub/deeper/gmod.dat", "data"), "gmod");
 				Assert.True(events.WaitForEnd(ProgressTypeEnum.Import));
 				Assert.Empty(events.ErrorList);
 			}
@@ -107,6 +107,26 @@ namespace ModToaster.Tests
 			Assert.Equal(new[] { "BF2.exe args: +menu 1 +fullscreen 1 +modPath mods/gmod | active: " }, File.ReadAllLines(GameLog));
 			state.RemoveMod("gmod");
 			Assert.False(Directory.Exists(Bf + "mods/gmod"));
+		}
+
+		[Fact]
+		public void RefusedImportKeepsTheInstalledModAndDeleteRemovesItsNestedFolders()
+		{
+			foreach (GamesEnum game in new[] { GamesEnum.UnrealTournament, GamesEnum.Battlefield })
+			{
+				LogicStateBase state = Select(game);
+				string folder = (game == GamesEnum.Battlefield ? Bf + "mods/" : Ut) + "gmod/";
+				ImportGmod(state);
+				using (StateEvents events = new StateEvents())
+				{
+					state.Import(_dir + "/gmod.zip", "gmod");
+					Assert.Equal(ModInstalleEnum.ModExists, events.ModEvents.Single().ModInstalleEnum);
+					Assert.Equal("data", File.ReadAllText(folder + "sub/deeper/gmod.dat"));
+					state.RemoveMod("gmod");
+					Assert.Empty(events.ErrorList);
+				}
+				Assert.False(Directory.Exists(folder));
+			}
 		}
 
 		[Fact]

@@ -274,13 +274,6 @@ namespace Logic
 				}
 			}
 			_installedNode = new Mods.InstalledNode(modName, modList);
-			// Any earlier copy of the mod folder is wiped before the conflict checks run, even
-			// when those checks then stop the import.
-			if (Directory.Exists(ModsDir + "\\" + modName))
-			{
-				Directory.Delete(ModsDir + "\\" + modName, true);
-			}
-			Directory.CreateDirectory(ModsDir + "\\" + modName);
 			_taskList.TargetDirectory = ModsDir + "\\" + modName;
 			_taskList.Resume = false;
 			// Conflicts are reported through an event instead of copying; the caller decides
@@ -295,6 +288,13 @@ namespace Logic
 				FireModInstalledEvent(new ModInstalledEventArgs(Environment.ModInstalleEnum.FileExists, zipFilePath, _installedNode.Name, _installedNode.Files));
 				return;
 			}
+			// Any earlier copy of the mod folder is wiped only once the checks passed, so that a
+			// refused import leaves the installed mod as it was.
+			if (Directory.Exists(ModsDir + "\\" + modName))
+			{
+				Directory.Delete(ModsDir + "\\" + modName, true);
+			}
+			Directory.CreateDirectory(ModsDir + "\\" + modName);
 			CopyFromZip(zipFilePath);
 		}
 

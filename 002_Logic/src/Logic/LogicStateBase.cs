@@ -404,7 +404,11 @@ namespace Logic
 				}
 				try
 				{
-					System.IO.Directory.Delete(d, true);
+					// The recursion above has already removed a child that held no files.
+					if(System.IO.Directory.Exists(d))
+					{
+						System.IO.Directory.Delete(d, true);
+					}
 				}
 				catch
 				{

@@ -363,14 +363,6 @@ namespace Logic
 			//Add the mod to the Installed node (sort of buffer) to continue with the installation process
 			_installedNode = new InstalledNode(modName,arrFiles);
 
-			//Create game directory for this new mod
-			if (Directory.Exists(GameDir+@"\"+modName))
-			{
-				// An existing mod folder is deleted recursively before the conflict checks, so its
-				// contents are gone even when the import then stops on a conflict.
-				Directory.Delete(GameDir+@"\"+modName,true) ;
-			}
-			Directory.CreateDirectory(GameDir+@"\"+modName);
 			//set the task list
 			_taskList.TargetDirectory = this.GameDir+@"\"+modName;
 			_taskList.Resume = false;
@@ -389,6 +381,14 @@ namespace Logic
 			}
 			else
 			{
+				//Create game directory for this new mod
+				if (Directory.Exists(GameDir+@"\"+modName))
+				{
+					// An existing mod folder is deleted recursively only once the conflict checks
+					// passed, so a refused import leaves the installed mod's files in place.
+					Directory.Delete(GameDir+@"\"+modName,true) ;
+				}
+				Directory.CreateDirectory(GameDir+@"\"+modName);
 				CopyFromZip(zipFilePath);
 			}
 		}
