@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Logic;
+using Microsoft.Win32;
 using Xunit;
 
 namespace ModToaster.Tests
@@ -78,6 +79,32 @@ namespace ModToaster.Tests
 			Assert.Equal("b", File.ReadAllText(Game + "stray.txt"));
 			Assert.Equal("c", File.ReadAllText(Game + "Data/INI/extra.ini"));
 			Assert.False(Directory.Exists(relocated));
+		}
+
+		[Fact]
+		public void RestoreFromAnMtFolderWithAHyphenKeepsWhatIsBackInTheGameFolder()
+		{
+			string mt = Path.Combine(Path.GetTempPath(), "mt-restore");
+			string relocated = mt + "/MT2 Relocated Files/";
+			Directory.CreateDirectory(relocated + "Data/INI");
+			File.WriteAllText(relocated + "Data/INI/extra.ini", "c");
+			File.WriteAllText(relocated + "stray.txt", "b");
+			File.WriteAllText(Game + "stray.txt", "again");
+			RegistryKey key = Registry.LocalMachine.CreateSubKey(Installed.Key);
+			try
+			{
+				key.SetValue("InstallPath", mt);
+				_state.RestoreGameDir();
+				Assert.Equal("c", File.ReadAllText(Game + "Data/INI/extra.ini"));
+				Assert.Equal("again", File.ReadAllText(Game + "stray.txt"));
+				Assert.Equal("b", File.ReadAllText(relocated + "stray.txt"));
+			}
+			finally
+			{
+				key.SetValue("InstallPath", Installed.Dir);
+				key.Close();
+				Directory.Delete(mt, true);
+			}
 		}
 
 		[Fact]

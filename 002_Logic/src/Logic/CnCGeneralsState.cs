@@ -425,9 +425,9 @@ namespace Logic
 			foreach (string fileName in FileSystem.DirectoryContent)
 			{
 				string file = fileName.Replace("\\", "/");
-				// The pattern is a character class of the MT path's characters, so it skips the
-				// first character not in that set and captures the rest.
-				Match regmatch = Regex.Match(file, "[^" + mtReplaced + "](?<filename>.+)", RegexOptions.IgnoreCase|RegexOptions.Compiled);
+				// The pattern is a character class of the MT path's characters (escaped, "]" and "-"
+				// included), so it skips the first character not in that set and captures the rest.
+				Match regmatch = Regex.Match(file, "[^" + Regex.Escape(mtReplaced).Replace("]", "\\]").Replace("-", "\\-") + "](?<filename>.+)", RegexOptions.IgnoreCase|RegexOptions.Compiled);
 				if (regmatch.Success)
 				{
 					file = regmatch.Groups["filename"].Value.Replace("/", "\\");
@@ -445,12 +445,8 @@ namespace Logic
 					try
 					{
 						// File.Copy does not overwrite, so a file that exists again in the game
-						// folder is not restored, yet its relocated copy is still deleted below.
+						// folder is not restored; only a copied file leaves the relocation folder.
 						File.Copy (fileName, gameDir + path + file);
-					}
-					catch{}
-					try
-					{
 						File.Delete(fileName);
 					}
 					catch{}
@@ -458,7 +454,9 @@ namespace Logic
 			}
 			try
 			{
-				Directory.Delete(mtDir + "\\MT2 Relocated Files\\", true);
+				// The relocation folder goes only when no file was left in it.
+				if (Directory.GetFiles(mtDir + "\\MT2 Relocated Files", "*", SearchOption.AllDirectories).Length == 0)
+					Directory.Delete(mtDir + "\\MT2 Relocated Files\\", true);
 			}
 			catch{}
 		}
