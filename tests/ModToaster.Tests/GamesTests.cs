@@ -149,6 +149,18 @@ namespace ModToaster.Tests
 				Assert.True(Directory.Exists(Bf + "BACKUP/Art"));
 				Assert.True(Directory.Exists(Bf + "BACKUP/mods"));
 				Assert.False(Directory.Exists(Bf + "mods"));
+
+				// A second clean finds BACKUP/INI there already, and says so.
+				foreach (GamesEnum game in new[] { GamesEnum.UnrealTournament, GamesEnum.Battlefield })
+				{
+					LogicStateBase state = Select(game);
+					Directory.CreateDirectory((game == GamesEnum.Battlefield ? Bf : Ut) + "Data/INI");
+					using (StateEvents events = new StateEvents())
+					{
+						state.CleanGameDir();
+						Assert.Single(events.ErrorList);
+					}
+				}
 			}
 			finally
 			{

@@ -150,7 +150,7 @@ namespace Logic
 
 		/// <summary>
 		/// Moves INI, Art and mods into a BACKUP folder inside the game directory; Directory.Move
-		/// fails if the target already exists, and every error is silently swallowed, so a partial
+		/// fails if the target already exists, which stops the moves and is reported, so a partial
 		/// move is possible.
 		/// </summary>
 		public override void CleanGameDir()
@@ -179,7 +179,10 @@ namespace Logic
 					Directory.Move(mods, backup + "\\mods");
 				}
 			}
-			catch{}
+			catch (Exception e)
+			{
+				ErrorEventHandler(this, new RFS.RFSErrorArgs("Failed to clean the game folder\n" + e.Message, GameDir));
+			}
 		}
 
 		/// <summary>

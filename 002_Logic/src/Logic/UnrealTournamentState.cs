@@ -237,7 +237,7 @@ namespace Logic
 				if (System.IO.Directory.Exists(iniDir))
 				{
 					// Directory.Move fails if the target already exists, for example BACKUP\INI
-					// from an earlier run. The catch then also skips the Art move.
+					// from an earlier run. The catch then also skips the Art move and reports it.
 					System.IO.Directory.Move(iniDir, bakDir + @"\INI");
 				}
 				if (System.IO.Directory.Exists(artDir))
@@ -245,7 +245,10 @@ namespace Logic
 					System.IO.Directory.Move(artDir, bakDir + @"\Art");
 				}
 			}
-			catch {} //ignore failure
+			catch (Exception ex)
+			{
+				ErrorEventHandler(this,new RFSErrorArgs("Failed to clean the game folder\n"+ex.Message,GameDir));
+			}
 
 		}
 
