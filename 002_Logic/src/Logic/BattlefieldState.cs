@@ -28,7 +28,10 @@ namespace Logic
 				_gameDir = "";
 			}
 			else
+			{
 				_gameDir = (string)regKey.GetValue("InstallDir");
+				regKey.Close();
+			}
 		}
 
 		/// <summary>
@@ -87,6 +90,7 @@ namespace Logic
 				}
 				else
 				{
+					regKey.Close();
 					return true;
 				}
 			}

@@ -575,13 +575,13 @@ namespace Logic
 			{
 				_rfs.LastFile = true;
 			}
-			if(OnLogicProgressBegin != null)
-			{
-				OnLogicProgressBegin(this, new LogicProgressEventArgs(_taskList.ProgressType, "", true));
-			}
 			else
 			{
 				_rfs.LastFile = false;
+			}
+			if(OnLogicProgressBegin != null)
+			{
+				OnLogicProgressBegin(this, new LogicProgressEventArgs(_taskList.ProgressType, "", true));
 			}
 			_rfs.CopyToRFS(fileName);
 

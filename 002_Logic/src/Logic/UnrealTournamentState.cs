@@ -41,6 +41,7 @@ namespace Logic
 				// GameDir+@"\"+modName yields a doubled backslash, which Windows path calls
 				// accept.
 				_gameDir = (string) regKey.GetValue("Folder") +@"\System\";
+				regKey.Close();
 			}
 		}
 
@@ -112,6 +113,7 @@ namespace Logic
 				}
 
 				gameVerStr = (string) regKey.GetValue("Version"); 
+				regKey.Close();
 				// Version must parse as an integer of 3186 or more. For example, "3369" passes,
 				// "3120" fails, and non-numeric text returns false through the catch.
 				if (System.Int32.Parse(gameVerStr) >= 3186)

@@ -31,9 +31,10 @@ namespace Logic
 			{
 				_dataFile = regKey.GetValue("InstallPath")+@"\system.dat";
 				_guid =(string)regKey.GetValue("comInterface");
+				regKey.Close();
 
-				// An empty GUID is rejected because every metrics row carries it.
-				if (_guid =="")
+				// An empty or missing GUID is rejected because every metrics row carries it.
+				if (_guid == null || _guid =="")
 				{
 					throw new Exception ("ModToaster installation is corrupt, please reinstall");
 				}
