@@ -49,7 +49,8 @@ namespace Mods {
 
             //Create a new dataset
             DataSet dataSet = new DataSet();
-            _indexModList = new ArrayList();
+            // The list read so far replaces the held one only once the whole file was read.
+            ArrayList indexModList = new ArrayList();
 
             try {
 
@@ -64,11 +65,12 @@ namespace Mods {
                     node = new IndexNode(dataTable.TableName,
                         dataTable.Rows[0].ItemArray[columnIndex_ModZipFile].ToString(), 
                         dataTable.Rows[0].ItemArray[columnIndex_ModUrl].ToString());
-                    _indexModList.Add(node);
+                    indexModList.Add(node);
                 }
+                _indexModList = indexModList;
             } catch (System.Exception e) {
-                // On a bad file the list has already been reset to empty, so this overwrites the
-                // index file with an empty one before rethrowing; the old contents are lost.
+                // On a bad file the list held before is written back, and an empty one when none
+                // was held yet, before rethrowing.
                 Export();
                 throw new System.Exception("Invalid index file! \n Error: " + e.Message);
             }

@@ -33,13 +33,19 @@ namespace ModToaster.Tests
 		}
 
 		[Fact]
-		public void BrokenCatalogueIsReportedAndReplacedByAnEmptyOne()
+		public void BrokenCatalogueIsReportedAndReplacedByTheOneHeldElseAnEmptyOne()
 		{
 			string path = Path.Combine(_dir, "bad.mi");
 			File.WriteAllText(path, "not xml");
 			Exception e = Assert.Throws<Exception>(() => new IndexFileHandler(path, false));
 			Assert.StartsWith("Invalid index file!", e.Message);
-			Assert.Empty(new IndexFileHandler(path, false).IndexModList);
+			IndexFileHandler index = new IndexFileHandler(path, false);
+			Assert.Empty(index.IndexModList);
+
+			index.Add(new IndexNode("alpha", "alpha.zip", "http://alpha.example/"));
+			File.WriteAllText(path, "not xml");
+			Assert.Throws<Exception>(() => index.Import());
+			Assert.Equal(new[] { "alpha" }, new IndexFileHandler(path, false).IndexModList);
 		}
 
 		[Fact]
