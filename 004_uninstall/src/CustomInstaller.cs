@@ -44,6 +44,7 @@ namespace uninstall
                 // A fresh GUID is written on every install. With the dashes removed it is 32 hex
                 // characters.
                 rootKey.SetValue("comInterface", System.Guid.NewGuid().ToString().Replace("-", ""));
+                rootKey.Close();
 
                 // Game-side paths below are joined without a separator, so this value must end
                 // with a backslash.
@@ -164,6 +165,7 @@ namespace uninstall
                         p.Start();
                     }
                 }
+                rootKey.Close();
 
 
                 Logic.Metrics.Instance.AddLogEntry("ModToaster2 installed", "", "Install");
@@ -238,13 +240,13 @@ namespace uninstall
                 {
                 }
 
-                // Removing Images
+                // Removing Images: those that Install copied in from the images folder
                 string[] FilesInDir = Directory.GetFiles(sGameDir);
                 foreach (string file in FilesInDir)
                 {
                     try
                     {
-                        if (file.EndsWith(".jpg"))
+                        if (File.Exists(path + @"\images\" + Path.GetFileName(file)))
                         {
                             File.Delete(file);
                         }

@@ -86,6 +86,7 @@ namespace ModToaster.Tests
 			File.WriteAllText(Dir + "/ZHAI.big", "ai");
 			Directory.CreateDirectory(Dir + "/images");
 			File.WriteAllText(Dir + "/images/installer.jpg", "jpg");
+			File.WriteAllText(Dir + "/images/installer.png", "png");
 			WriteInstalledList(Dir + "/installed.ml", "oldmod.big");
 			MarkInstalledBefore(true);
 
@@ -94,7 +95,7 @@ namespace ModToaster.Tests
 			Assert.Equal(Dir.Replace('/', '\\'), key.GetValue("InstallPath"));
 			Assert.Matches("^[0-9a-f]{32}$", (string)key.GetValue("comInterface"));
 			Assert.Contains("<filename>oldmod.big</filename>", File.ReadAllText(Dir + "/cncgenerals.md"));
-			foreach (string file in new[] { "Install_Final.bmp", "launcher.bmp", "installer.jpg", "ZHAI.big" })
+			foreach (string file in new[] { "Install_Final.bmp", "launcher.bmp", "installer.jpg", "installer.png", "ZHAI.big" })
 				Assert.True(File.Exists(Game + file), file);
 			Assert.False(File.Exists(Dir + "/launcher.bmp"));
 			foreach (string script in Scripts)
@@ -104,10 +105,14 @@ namespace ModToaster.Tests
 			}
 			Assert.Contains("<UserAction>Install</UserAction>", File.ReadAllText(Dir + "/system.dat"));
 
+			// The user's own picture in the game folder is not one that install put there.
+			File.WriteAllText(Game + "mine.jpg", "mine");
+			_made.Add(Game + "mine.jpg");
 			Host().Uninstall(new Hashtable());
 			Assert.Null(Registry.LocalMachine.OpenSubKey(Installed.Key));
-			foreach (string file in new[] { "Install_Final.bmp", "launcher.bmp", "installer.jpg", "ZHAI.big" })
+			foreach (string file in new[] { "Install_Final.bmp", "launcher.bmp", "installer.jpg", "installer.png", "ZHAI.big" })
 				Assert.False(File.Exists(Game + file), file);
+			Assert.True(File.Exists(Game + "mine.jpg"));
 			foreach (string script in Scripts)
 				Assert.True(File.Exists(Game + "Data/Scripts/" + script));
 			Assert.False(Directory.Exists(Dir + "/backup"));
