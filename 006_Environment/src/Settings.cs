@@ -45,9 +45,9 @@ namespace Environment
 				{
 					throw new Exception("Zero Hour not installed");
 				}
-				return (string)rk.GetValue("InstallPath");
+				using (rk) return (string)rk.GetValue("InstallPath");
 			}
-			return (string)rk.GetValue("zh_folder") + "\\";
+			using (rk) return (string)rk.GetValue("zh_folder") + "\\";
 		}
 		
 		public string GetMtPath()
@@ -81,15 +81,16 @@ namespace Environment
 				}
 				catch(Exception)
 				{
-					return;
+					throw;
 				}
 			}
 			
 						
 			IFormatter formatter = new BinaryFormatter(); 
-			Stream stream = new FileStream(_settingsFile, FileMode.Create, FileAccess.Write, FileShare.None); 
-			formatter.Serialize(stream, _FTPSsettings);
-			stream.Close();
+			using (Stream stream = new FileStream(_settingsFile, FileMode.Create, FileAccess.Write, FileShare.None))
+			{
+				formatter.Serialize(stream, _FTPSsettings);
+			}
 		}
 
 		/// <summary>
