@@ -131,5 +131,19 @@ namespace ModToaster.Tests
 			File.Delete(Installed.Standins + "/ftp/up.txt");
 			File.Delete(there);
 		}
+
+		[Fact]
+		public void FtpBackendIsLoggedInOnlyWhenTheServerTookThePassword()
+		{
+			foreach (string password in new[] { "wrong", "toaster2" })
+			{
+				RemoteFtpFileSystem rfs = new RemoteFtpFileSystem("127.0.0.1", "modtoaster", password, 2);
+				ManualResetEvent ended = new ManualResetEvent(false);
+				rfs.OnProgressBegin += (s, e) => ended.Set();
+				rfs.Init();
+				Assert.True(ended.WaitOne(10000));
+				Assert.Equal(password == "toaster2", rfs.IsLoggedIn);
+			}
+		}
 	}
 }

@@ -32,16 +32,15 @@ namespace RFS
     }
 
     /// <summary>
-    /// Runs on a pool thread when the login ends. The logged-in flag is set before EndInvoke, so it
-    /// stays true even if the login threw.
+    /// Runs on a pool thread when the login ends. The logged-in flag is set only when the login
+    /// returned 0; a refused login returns less and one that throws leaves it false.
     /// </summary>
     private void AsyncLoggedIn(IAsyncResult ar)
     {
       try
       {
-        _loggedIn = true;
         FtpClient.LoginCallback caller  = (FtpClient.LoginCallback)(((System.Runtime.Remoting.Messaging.AsyncResult)ar).AsyncDelegate);
-        caller.EndInvoke(ar);
+        _loggedIn = caller.EndInvoke(ar) == 0;
         // Length and position of -1 mark a begin event that belongs to no file.
         ProgressBeginEventHandler(this,new Environment.ProgressBeginEventArgs("","",-1,-1,true));
       }
