@@ -57,6 +57,8 @@ namespace ModToaster.Tests
 		{
 			File.WriteAllText(_dir + "/one.big", "1");
 			File.WriteAllText(_dir + "/two.jpg", "2");
+			// An older, longer archive of that name is written over, not into.
+			Zip.Make(_dir + "/out.zip", "old.big", new string('o', 5000), "older.big", "o");
 			RemoteZipFileSystem rfs = Open(_dir + "/out.zip");
 			rfs.CopyToRFS(_dir + "\\one.big");
 			Assert.True(_idle.WaitOne(10000));
@@ -65,6 +67,8 @@ namespace ModToaster.Tests
 			rfs.CopyToRFS(_dir + "\\two.jpg");
 			Assert.True(_idle.WaitOne(10000));
 			Assert.Equal(new[] { "one.big", "two.jpg" }, new RemoteZipFileSystem(_dir + "/out.zip").GetFiles());
+			using (ICSharpCode.SharpZipLib.Zip.ZipFile zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(_dir + "/out.zip"))
+				Assert.Equal(2, zip.Count);
 		}
 	}
 }

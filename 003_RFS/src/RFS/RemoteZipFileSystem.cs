@@ -139,6 +139,10 @@ namespace RFS
         }
         catch (Exception )
         {
+          if (fs != null)
+          {
+            fs.Close();
+          }
           ErrorEventHandler(this,new RFSErrorArgs("Failed to write data to "+_remoteZipFile,_remoteZipFile));
           return _remoteZipFile;
         }
@@ -185,23 +189,24 @@ namespace RFS
 
     /// <summary>
     /// Extracts the first entry whose name matches, ignoring case, into targetDirectory, creating
-    /// any subfolders. It throws before the try block when no archive is set. It returns "" on
-    /// failure, and if no entry matches it still raises the finished events.
+    /// any subfolders. No archive set is a failure like the others. It returns "" on failure, and
+    /// if no entry matches it still raises the finished events.
     /// </summary>
     private string DoCopyFromRFS(string fileNameOnZip,string targetDirectory )
     {
       // Time to start extracting/decompressing
       ProgressCreationEventHandler(this,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Check,fileNameOnZip,true));
 
-      if (_remoteZipFile == "")
-      {
-        throw (new Exception("No zip archive is set!"));
-      }
       FileStream    fs = null ;
       ZipInputStream zis = null;
+      FileStream    fs2 = null;
 
       try
       {
+        if (_remoteZipFile == "")
+        {
+          throw (new Exception("No zip archive is set!"));
+        }
         ProgressCreationEventHandler(this,new Environment.ProgressCreationEventArgs(Environment.ProgressCreationEnum.Assign,fileNameOnZip,true));
         
         fs       = File.OpenRead(_remoteZipFile) ; 
@@ -255,7 +260,7 @@ namespace RFS
             // Data goes to a ".swp" file first, which is renamed only after the full entry is
             // read. A cancelled or failed extract therefore never leaves a partial file under the
             // real name.
-            FileStream      fs2 = System.IO.File.Create(targetDirectory+@"\"+fileNameOnZip.Replace("/","\\")+".swp");   // temp file
+            fs2 = System.IO.File.Create(targetDirectory+@"\"+fileNameOnZip.Replace("/","\\")+".swp");   // temp file
 		        int             size = 2048;
             byte[]          b = new byte[2048];
             while (true)
@@ -300,6 +305,10 @@ namespace RFS
      catch (Exception )
      {
        ErrorEventHandler(this,new RFSErrorArgs("Failed to extract "+fileNameOnZip,fileNameOnZip));
+       if (fs2 != null)
+       {
+         fs2.Close();
+       }
        if (zis != null)
        {
          zis.Close();
@@ -317,12 +326,12 @@ namespace RFS
 
 
     /// <summary>
-    /// OpenOrCreate does not truncate, so any bytes left from a longer previous archive stay past
-    /// the new content.
+    /// Create truncates an existing file, so nothing of a longer previous archive stays past the
+    /// new content.
     /// </summary>
     public override void Init()
     {
-		  zos =  new ZipOutputStream(File.Open(_remoteZipFile,FileMode.OpenOrCreate));
+		  zos =  new ZipOutputStream(File.Open(_remoteZipFile,FileMode.Create));
     }
 
     /// <summary>
