@@ -205,15 +205,15 @@ namespace Ftp
 		public bool Terminate
 		{
 			get {return _bTerminate; }
-			// The control socket is shut down only when the flag was already true before this
-			// assignment. A first set to true only raises the flag that Login and Download poll
-			// between blocking steps.
+			// The control socket is shut down and the session ended only when the flag was already
+			// true before this assignment. A first set to true only raises the flag that Login and
+			// Download poll between blocking steps.
 			set
 			{
 				if (_bTerminate && clientSocket != null)
 				{
 					clientSocket.Shutdown(SocketShutdown.Both);
-					clientSocket = null;
+					cleanup();
 				}
 				_bTerminate = value;
 			}
@@ -286,6 +286,7 @@ namespace Ftp
 				// Substring(4) drops the code and its space, leaving the server's text.
 				if (resultCode != 200)	
 					throw new FtpException(result.Substring(4));
+				binMode = value;
 				
 						
 				return;
@@ -322,6 +323,7 @@ namespace Ftp
 
 				if (_bTerminate)
 				{
+					cleanup();
 					FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Idle, "Interrupted by user...", null, -1, -1, false));
 					return 0;
 				}
@@ -330,6 +332,7 @@ namespace Ftp
 
 				if (_bTerminate)
 				{
+					cleanup();
 					FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Idle, "Interrupted by user...", null, -1, -1, false));
 					return 0;
 				}					
@@ -346,6 +349,7 @@ namespace Ftp
 			
 			if (_bTerminate)
 			{
+				cleanup();
 				FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Idle, "Interrupted by user...", null, -1, -1, false));
 				return 0;
 			}
@@ -531,7 +535,7 @@ namespace Ftp
 					}
 					catch (Exception ex)
 					{
-        	                                throw new FtpException(ex.Message.Substring(0,ex.Message.IndexOf("at")));
+        	                                throw new FtpException(ex.Message);
 					}
 					
 					
@@ -631,8 +635,9 @@ namespace Ftp
 						{
 							FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Disconnecting,"Disconnecting...", remFileName, fileSize, startPos, false));
                                                         output.Close();
-							FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Idle, "Disconnected", remFileName, fileSize, output.Position, false));
+							FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Idle, "Disconnected", remFileName, fileSize, startPos, false));
 					        }
+						socketToClient.Close();
 	
 						FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("File: " + remFileName + " does not exist", locFileName));
 
@@ -681,7 +686,8 @@ namespace Ftp
 							FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Disconnecting, "Disconnecting...", remFileName, fileSize, output.Position, false));
 							
 							output.Close();
-							FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Idle, "Disconnected", remFileName, fileSize, output.Position, false));							
+							socketToClient.Close();
+							FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Idle, "Disconnected", remFileName, fileSize, curPos, false));							
 						}
 						
 						catch{}
@@ -716,7 +722,13 @@ namespace Ftp
                                                     File.Move(locFileName,locFileNameTmp); 
                                                 }
                                         }
-                                        catch{}
+                                        catch
+                                        {
+						// The data stays in the temporary file, and the download is not a success.
+						FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Idle, "Disconnected", remFileName, fileSize, curPos, false));
+						FireFtpClientErrorEvent(this, new FtpClientErrorEventArgs("Failed to rename " + locFileName, locFileName));
+						return fileSize;
+                                        }
 
 					FireFtpClientStatusEvent(this, new FtpClientEventArgs(FtpStatusEnum.Idle, "Disconnected", remFileName, fileSize, curPos, true));
 				}
@@ -1211,7 +1223,7 @@ namespace Ftp
 			}
 			catch (Exception ex)
 			{
-				if (_dataSocket != null && _dataSocket.Connected)
+				if (_dataSocket != null)
 					_dataSocket.Close();
 				
 				throw new FtpException("Can't connect to remote server", ex);
@@ -1230,6 +1242,7 @@ namespace Ftp
 			}
 			
 			loggedin = false;
+			binMode = false;
 		}
 
 
