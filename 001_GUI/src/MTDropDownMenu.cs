@@ -73,8 +73,8 @@ namespace GUI
        #endregion
 
 		/// <summary>
-		/// Each call attaches item_MTMouseLeave again, so after repeated calls one leave starts
-		/// several timers; only the last one's ID can match.
+		/// Each call attaches item_MTMouseLeave once to each item: it is detached first, so a menu
+		/// shown again does not start several timers per leave.
 		/// </summary>
 		public void InitializeMTItems()
 		{
@@ -93,6 +93,7 @@ namespace GUI
 				item.Height = 18;
 
 				item.Location = new Point(left, top);
+				item.MTMouseLeave -= new MTEvent(this.item_MTMouseLeave);
 				item.MTMouseLeave += new MTEvent(this.item_MTMouseLeave);
 
 				top += 18;

@@ -80,13 +80,14 @@ namespace GUI
 			//
 			InitializeComponent();			
 
+			// The designer banner is kept as the fallback image for mods without one, before any
+			// image event can replace it.
+			defaultImage = pictureBox_Banner.Image;
+
 			AttachStateHandlers(); 
 			// Refresh runs after the handlers are attached so its list and image events reach this
 			// form.
 			LogicStateControl.Instance.State.Refresh(); //Now call refresh event handler
-
-			// The designer banner is kept as the fallback image for mods without one.
-			defaultImage = pictureBox_Banner.Image;
 
 		}
 		

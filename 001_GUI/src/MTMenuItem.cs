@@ -63,8 +63,8 @@ namespace GUI {
 		protected override void OnPaintBackground(PaintEventArgs pevent) {
 		}
 		/// <summary>
-		/// Both Click and DoubleClick go to label_Text_DoubleClick, so a single click already
-		/// activates the item.
+		/// Click goes to label_Text_DoubleClick, so a single click already activates the item, and a
+		/// double-click activates it once, through its first click.
 		/// </summary>
 		private void InitializeComponent() {
 			this.label_Text = new System.Windows.Forms.Label();
@@ -84,7 +84,6 @@ namespace GUI {
 			this.label_Text.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			this.label_Text.Click += new System.EventHandler(this.label_Text_DoubleClick);
 			this.label_Text.MouseEnter += new System.EventHandler(this.label_Text_MouseEnter);
-			this.label_Text.DoubleClick += new System.EventHandler(this.label_Text_DoubleClick);
 			this.label_Text.MouseLeave += new System.EventHandler(this.label_Text_MouseLeave);
 			// 
 			// MTMenuItem

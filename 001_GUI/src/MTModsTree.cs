@@ -242,8 +242,8 @@ namespace GUI
 
 		private void treeView_ModsTree_DoubleClick(object sender, EventArgs e)
 		{
-			// If the Node selected is not a category
-			if(treeView_ModsTree.SelectedNode.Parent != null)
+			// If a node is selected and it is not a category
+			if(treeView_ModsTree.SelectedNode != null && treeView_ModsTree.SelectedNode.Parent != null)
 				this.FireMTModActivatedEvent(treeView_ModsTree.SelectedNode.Text);
 		}
 		#endregion Events Methods

@@ -25,6 +25,13 @@ namespace GUI {
 			SetControlRegion();
 			base.OnPaint (e);
 		}
+		/// <summary>
+		/// Enabling or disabling shows the Up or the Disable image at once.
+		/// </summary>
+		protected override void OnEnabledChanged(EventArgs e) {
+			base.OnEnabledChanged(e);
+			SetButtonStateImage(StateEnum.Up);
+		}
 		private System.Windows.Forms.PictureBox pictureBox_Image;
 		private System.Windows.Forms.ImageList imageList_Images;
 		/// <summary> 

@@ -216,8 +216,10 @@ namespace GUI
 			try
 			{
 				this.ProgressTitle	= "ModToaster";
-				// Maximum is set before Value, here and in mtProgressHandler. The empty catch
-				// swallows any exception, so a failed update keeps the previous display.
+				// Maximum is set before Value, here and in mtProgressHandler; the bar is emptied
+				// first, so a new file smaller than the last one's end is not refused. The empty
+				// catch swallows any exception, so a failed update keeps the previous display.
+				this.mtProgressBar.Value   = 0;
 				this.mtProgressBar.Maximum = e.FileSize;
 				this.mtProgressBar.Value   = e.StartPosition;
 				this.InfoTextA = e.InfoString;
