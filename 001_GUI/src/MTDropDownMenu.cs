@@ -107,7 +107,7 @@ namespace GUI
 		{
 			Size s = new Size(this.Width - 1, this.Height - 1);
 			Rectangle r = new Rectangle(new Point(0,0), s);
-			e.Graphics.DrawRectangle(new Pen(_outlineColor), r);
+			using (Pen pen = new Pen(_outlineColor)) e.Graphics.DrawRectangle(pen, r);
 		}
 
 		#region Public Properties

@@ -114,7 +114,10 @@ namespace GUI {
 			elipse.AddArc(Width-RoundingFactor,-1,RoundingFactor,RoundingFactor,-90,90);
 			elipse.AddArc(Width-RoundingFactor,Height-RoundingFactor,RoundingFactor,RoundingFactor,0,90);
 			elipse.AddArc(-1,Height-RoundingFactor,RoundingFactor,RoundingFactor,90,90);
+			System.Drawing.Region old = Region;
 			Region = new System.Drawing.Region(elipse);
+			elipse.Dispose();
+			if (old != null) old.Dispose();
 		}
 		/// <summary>
 		/// A press shows Down only for the left button, while enabled and with the pointer inside.

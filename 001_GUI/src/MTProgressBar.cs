@@ -122,7 +122,10 @@ namespace GUI {
 			elipse.AddArc(Width-RoundingFactor,Height-RoundingFactor,RoundingFactor,RoundingFactor,0,90);
 			elipse.AddArc(-1,Height-RoundingFactor,RoundingFactor,RoundingFactor,90,90);
 
+			System.Drawing.Region old = Region;
 			Region = new System.Drawing.Region(elipse);
+			elipse.Dispose();
+			if (old != null) old.Dispose();
 		}
 		#region Public Section
 		[Category("Behavior"),DefaultValue(100),Description("Upper Bound ,int32")]

@@ -58,7 +58,10 @@ namespace GUI
 			path.AddArc(this.Width - cornerSize, this.Height - cornerSize, cornerSize, cornerSize, 0f, 90f);
 			path.AddArc(-1, this.Height - cornerSize, cornerSize, cornerSize, 90f, 90f);
 
+			Region old = this.Region;
 			this.Region = new Region(path);
+			path.Dispose();
+			if (old != null) old.Dispose();
 		}
 
 		/// <summary>
