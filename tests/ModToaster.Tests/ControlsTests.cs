@@ -14,11 +14,6 @@ namespace ModToaster.Tests
 	/// </summary>
 	public class ControlsTests
 	{
-		static object Field(object o, string name)
-		{
-			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-		}
-
 		static void Raise(Control control, string onEvent)
 		{
 			typeof(Control).GetMethod(onEvent, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
@@ -31,8 +26,8 @@ namespace ModToaster.Tests
 			int activated = 0;
 			item.MTItemActivated += (s, e) => activated++;
 			// A double-click raises Click on its first press, then DoubleClick.
-			Raise((Control)Field(item, "label_Text"), "OnClick");
-			Raise((Control)Field(item, "label_Text"), "OnDoubleClick");
+			Raise((Control)StartTests.Field(item, "label_Text"), "OnClick");
+			Raise((Control)StartTests.Field(item, "label_Text"), "OnDoubleClick");
 			Assert.Equal(1, activated);
 		}
 
@@ -42,7 +37,7 @@ namespace ModToaster.Tests
 			MTModsTree tree = new MTModsTree();
 			string activated = null;
 			tree.MTModActivated += (s, e) => activated = e.ModName;
-			TreeView view = (TreeView)Field(tree, "treeView_ModsTree");
+			TreeView view = (TreeView)StartTests.Field(tree, "treeView_ModsTree");
 			Assert.Null(view.SelectedNode);
 			Raise(view, "OnDoubleClick");
 			Assert.Null(activated);
@@ -77,7 +72,7 @@ namespace ModToaster.Tests
 			MTMultiStateButton button = new MTMultiStateButton();
 			button.ImageList = images;
 			button.Enabled = false;
-			Bitmap shown = (Bitmap)((PictureBox)Field(button, "pictureBox_Image")).Image;
+			Bitmap shown = (Bitmap)((PictureBox)StartTests.Field(button, "pictureBox_Image")).Image;
 			Assert.Equal(Color.Black.ToArgb(), shown.GetPixel(8, 8).ToArgb());
 		}
 	}

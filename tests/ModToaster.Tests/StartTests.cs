@@ -11,7 +11,7 @@ namespace ModToaster.Tests
 	[Collection("program")]
 	public class StartTests
 	{
-		static object Field(object o, string name)
+		internal static object Field(object o, string name)
 		{
 			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 		}
