@@ -1,4 +1,4 @@
-// Example host of 004_uninstall's CustomInstaller: it does the Windows installer's part and no
+// Example host of the uninstall part's CustomInstaller: it does the Windows installer's part and no
 // more, which Mono's installutil cannot (it gives no InstallContext). It passes the installer
 // assembly's path as Windows does, with backslashes, and calls Install or Uninstall with a fresh
 // state dictionary. Usage: InstallHost.exe install|uninstall

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ModToaster.Tests
 {
-	/// <summary>The catalogue (.mi) and installed-list (.md) files of 005_Mods.</summary>
+	/// <summary>The catalogue (.mi) and installed-list (.md) files of Mods.</summary>
 	public class ModsFileTests : IDisposable
 	{
 		readonly string _dir = Path.Combine(Path.GetTempPath(), "mt-mods-" + Guid.NewGuid().ToString("N"));
