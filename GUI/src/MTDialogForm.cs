@@ -83,16 +83,14 @@ namespace GUI
 			// With diameter 21 each corner is a quarter circle of radius 10.5; arcs start at -1 so
 			// the left and top edges sit one pixel outside the form.
 			int diameter = 21;
-			GraphicsPath path1 = new GraphicsPath();
-			GraphicsPath path2 = new GraphicsPath();
-			path1.AddArc(-1, -1, diameter, diameter, 180, 90);
-			path1.AddArc(this.Width - diameter, -1, diameter, diameter, 270, 90);
-			path1.AddArc(this.Width - diameter, this.Height - diameter, diameter, diameter, 0, 90);
-			path1.AddArc(-1, this.Height - diameter, diameter, diameter, 90, 90);
-			// Only path1 builds the region; the form's size must be final before this runs or the
-			// corners end up in the wrong place.
-			Region rgn = new Region(path1);
-			this.Region = rgn;
+			GraphicsPath path = new GraphicsPath();
+			path.AddArc(-1, -1, diameter, diameter, 180, 90);
+			path.AddArc(this.Width - diameter, -1, diameter, diameter, 270, 90);
+			path.AddArc(this.Width - diameter, this.Height - diameter, diameter, diameter, 0, 90);
+			path.AddArc(-1, this.Height - diameter, diameter, diameter, 90, 90);
+			// The form's size must be final before this runs or the corners end up in the wrong
+			// place.
+			this.Region = new Region(path);
 		}
 
 		protected override void OnPaintBackground(PaintEventArgs pevent)

@@ -47,7 +47,7 @@ namespace GUI
 		public System.Windows.Forms.ImageList imageList_Button_SelectGame;
 		private MTSingleStateButton mtSingleStateButton_MinimizeWindow;
 		private MTSingleStateButton mtSingleStateButton_CloseWindow;
-		private MTMultiStateButton mtMultiStateButton1;
+		private MTMultiStateButton mtMultiStateButton_Options;
 		private MTMultiStateButton mtMultiStateButton_SelectGame;
 		private MTDropDownMenu mtDropDownMenu_SelectGame;
 		private MTMenuItem mtMenuItem_CnCGenerals;
@@ -124,7 +124,6 @@ namespace GUI
 		{
 			int diameter = 21;
 			GraphicsPath buttonPath = new GraphicsPath();
-			GraphicsPath moveRegion = new GraphicsPath(); 
 			// Each corner is a 21-pixel arc, giving the borderless form rounded corners. The -1
 			// offsets pull the top and left arcs one pixel past the edge.
 			buttonPath.AddArc(-1, -1, diameter, diameter, 180, 90);     
@@ -187,7 +186,7 @@ namespace GUI
 			this.imageList_Button_SelectGame = new System.Windows.Forms.ImageList(this.components);
 			this.mtSingleStateButton_MinimizeWindow = new GUI.MTSingleStateButton();
 			this.mtSingleStateButton_CloseWindow = new GUI.MTSingleStateButton();
-			this.mtMultiStateButton1 = new GUI.MTMultiStateButton();
+			this.mtMultiStateButton_Options = new GUI.MTMultiStateButton();
 			this.mtMultiStateButton_SelectGame = new GUI.MTMultiStateButton();
 			this.mtDropDownMenu_SelectGame = new GUI.MTDropDownMenu();
 			this.mtMenuItem_CnCGenerals = new GUI.MTMenuItem();
@@ -540,15 +539,15 @@ namespace GUI
 			this.mtSingleStateButton_CloseWindow.TabIndex = 13;
 			this.mtSingleStateButton_CloseWindow.MTClick += new MTEvent(this.mtFormControl_MTClosed);
 			// 
-			// mtMultiStateButton1
+			// mtMultiStateButton_Options
 			// 
-			this.mtMultiStateButton1.BackColor = System.Drawing.SystemColors.ActiveCaption;
-			this.mtMultiStateButton1.ImageList = this.imageList_Button_Options;
-			this.mtMultiStateButton1.Location = new System.Drawing.Point(12, 42);
-			this.mtMultiStateButton1.Name = "mtMultiStateButton1";
-			this.mtMultiStateButton1.Size = new System.Drawing.Size(166, 26);
-			this.mtMultiStateButton1.TabIndex = 15;
-			this.mtMultiStateButton1.MTClick += new MTEvent(this.mtMultiStateButton_Options_MTClick);
+			this.mtMultiStateButton_Options.BackColor = System.Drawing.SystemColors.ActiveCaption;
+			this.mtMultiStateButton_Options.ImageList = this.imageList_Button_Options;
+			this.mtMultiStateButton_Options.Location = new System.Drawing.Point(12, 42);
+			this.mtMultiStateButton_Options.Name = "mtMultiStateButton_Options";
+			this.mtMultiStateButton_Options.Size = new System.Drawing.Size(166, 26);
+			this.mtMultiStateButton_Options.TabIndex = 15;
+			this.mtMultiStateButton_Options.MTClick += new MTEvent(this.mtMultiStateButton_Options_MTClick);
 			// 
 			// mtMultiStateButton_SelectGame
 			// 
@@ -689,7 +688,7 @@ namespace GUI
 			this.Controls.Add(this.mtMultiStateButton_CheckForUpdates);
 			this.Controls.Add(this.mtMultiStateButton_PlayNow);
 			this.Controls.Add(this.mtMultiStateButton_Help);
-			this.Controls.Add(this.mtMultiStateButton1);
+			this.Controls.Add(this.mtMultiStateButton_Options);
 			this.Controls.Add(this.mtMultiStateButton_SelectGame);
 			this.Controls.Add(this.mtSingleStateButton_MinimizeWindow);
 			this.Controls.Add(this.mtSingleStateButton_CloseWindow);
@@ -738,7 +737,7 @@ namespace GUI
 			System.Diagnostics.Process[] proc;
 			System.Diagnostics.Process currentProcess;
 			proc = System.Diagnostics.Process.GetProcesses();
-			currentProcess =  System.Diagnostics.Process.GetCurrentProcess();; 
+			currentProcess =  System.Diagnostics.Process.GetCurrentProcess(); 
 			foreach (System.Diagnostics.Process p in proc)
 			{
 				// A single instance is enforced by process name "ModToaster", skipping this
@@ -1382,7 +1381,7 @@ namespace GUI
 		 private void mtPrint_MTItemActivated(object sender, System.EventArgs e)
 		{	
 			try	{LogicStateControl.Instance.State.PrintList();}
-			catch (Exception i)	{MTDialogs.MessageBox("Failed to print list","Printing opration failed:" + i.Message); }
+			catch (Exception ex)	{MTDialogs.MessageBox("Failed to print list","Printing opration failed:" + ex.Message); }
 		}
 
 		private void mtViewCleanedList_MTItemActivated(object sender, System.EventArgs e)

@@ -63,8 +63,8 @@ namespace GUI {
 		protected override void OnPaintBackground(PaintEventArgs pevent) {
 		}
 		/// <summary>
-		/// Click goes to label_Text_DoubleClick, so a single click already activates the item, and a
-		/// double-click activates it once, through its first click.
+		/// A single click activates the item through label_Text_Click, and a double-click
+		/// activates it once, through its first click.
 		/// </summary>
 		private void InitializeComponent() {
 			this.label_Text = new System.Windows.Forms.Label();
@@ -82,7 +82,7 @@ namespace GUI {
 			this.label_Text.TabIndex = 0;
 			this.label_Text.Text = "Text";
 			this.label_Text.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-			this.label_Text.Click += new System.EventHandler(this.label_Text_DoubleClick);
+			this.label_Text.Click += new System.EventHandler(this.label_Text_Click);
 			this.label_Text.MouseEnter += new System.EventHandler(this.label_Text_MouseEnter);
 			this.label_Text.MouseLeave += new System.EventHandler(this.label_Text_MouseLeave);
 			// 
@@ -345,7 +345,7 @@ namespace GUI {
 		/// <summary>
 		/// The item is selected even when disabled, but activation needs ItemEnabled.
 		/// </summary>
-		private void label_Text_DoubleClick(object sender, System.EventArgs e) {
+		private void label_Text_Click(object sender, System.EventArgs e) {
 			Selected=true;
 			if (ItemEnabled==true) {
 				FireMTItemActivatedEvent();
