@@ -268,12 +268,12 @@ namespace Logic
 				if(file.IndexOf(".") != -1)
 				{
 					// The zip's file name without extension, e.g. C:\dl\mymod.zip gives mymod.
-					string gameDir = zipFilePath.Substring(zipFilePath.LastIndexOf("\\") + 1);
-					gameDir = gameDir.Substring(0, gameDir.LastIndexOf("."));
+					string zipFileName = zipFilePath.Substring(zipFilePath.LastIndexOf("\\") + 1);
+					zipFileName = zipFileName.Substring(0, zipFileName.LastIndexOf("."));
 					if (file.EndsWith(".jpg"))
 					{
 						if (File.Exists(ModsDir + file))
-							file = gameDir + ".jpg";
+							file = zipFileName + ".jpg";
 						modList.Add(ModsDir + "\\" + modName + "\\" + file);
 					}
 					else

@@ -134,11 +134,11 @@ namespace Logic
 					return;
 				// Files already ending in .big are left as they are, since the replaced name
 				// equals the original.
-				foreach(string index in modNode.Files)
+				foreach(string file in modNode.Files)
 				{
-					if (!index.EndsWith(".jpg"))
-						if (File.Exists(index.Replace(".big", ".mod")))
-							File.Move(index.Replace(".big", ".mod"), index.Replace(".mod", ".big"));
+					if (!file.EndsWith(".jpg"))
+						if (File.Exists(file.Replace(".big", ".mod")))
+							File.Move(file.Replace(".big", ".mod"), file.Replace(".mod", ".big"));
 				}
 				try
 				{
@@ -166,11 +166,11 @@ namespace Logic
 			// again.
 			if (displayName != null)
 			{
-				foreach(string Index in modNode.Files)
+				foreach(string file in modNode.Files)
 				{
-					if (!Index.EndsWith(".jpg"))
-						if (File.Exists(Index))
-							File.Move(Index, Index.Replace(".big", ".mod"));
+					if (!file.EndsWith(".jpg"))
+						if (File.Exists(file))
+							File.Move(file, file.Replace(".big", ".mod"));
 				}
 			}
 		}
@@ -201,7 +201,7 @@ namespace Logic
 				// The game root itself counts as a known folder.
 				folders.Add(gameDir.ToLower());
 				TextReader reader = new StreamReader(mtDir + "\\game.lst");
-				string stuffName = "";
+				string section = "";
 				string line;
 				try
 				{
@@ -215,11 +215,11 @@ namespace Logic
 						{
 							if (line == ":files:" || line == ":folders:")
 							{
-								stuffName = line;
+								section = line;
 							}
 							else
 							{
-								switch(stuffName)
+								switch(section)
 								{
 									case ":files:":
 										// List entries are appended to gameDir directly, so they
@@ -307,7 +307,7 @@ namespace Logic
 				ArrayList folders = new ArrayList();
 				folders.Add(gameDir.ToLower());
 				TextReader reader = new StreamReader(mtDir + "\\game.lst");
-				string stuffName = "";
+				string section = "";
 				string line;
 				try
 				{
@@ -318,11 +318,11 @@ namespace Logic
 						{
 							if (line == ":files:" || line == ":folders:")
 							{
-								stuffName = line;
+								section = line;
 							}
 							else
 							{
-								switch(stuffName)
+								switch(section)
 								{
 									case ":files:":
 										files.Add((gameDir + line).ToLower());
@@ -360,9 +360,8 @@ namespace Logic
 							FileSystem.CopyDirectory(dirFull, tempDir + Path.GetFileName(dirFull));
 							Directory.Delete(dirFull, true);
 						}
-						catch(Exception e)
+						catch
 						{
-							string msg = e.Message;
 						}
 					}
 				}
@@ -396,9 +395,8 @@ namespace Logic
 									Directory.CreateDirectory(Path.GetDirectoryName(target));
 									File.Move(fileName, target);
 								}
-								catch(Exception e)
+								catch
 								{
-									string msg = e.Message;
 								}
 							}
 						}
@@ -567,10 +565,10 @@ namespace Logic
 				{
 					fileArrayList.Add(fileList[i]);
 				}
-				foreach(string index in fileArrayList)
+				foreach(string file in fileArrayList)
 				{
-					if(File.Exists(index.Replace(".big", ".mod")))
-						File.Move(index.Replace(".big", ".mod"), index);
+					if(File.Exists(file.Replace(".big", ".mod")))
+						File.Move(file.Replace(".big", ".mod"), file);
 				}
 				_installedNode = new Mods.InstalledNode(modName, fileArrayList);
 				_taskList.TargetDirectory = targetDirectory;
@@ -619,8 +617,8 @@ namespace Logic
 					}
 					else
 					{
-						string gameDir = zipFilePath.Substring(zipFilePath.LastIndexOf("\\") + 1);
-						gameDir = gameDir.Substring(0, gameDir.LastIndexOf("."));
+						string zipFileName = zipFilePath.Substring(zipFilePath.LastIndexOf("\\") + 1);
+						zipFileName = zipFileName.Substring(0, zipFileName.LastIndexOf("."));
 						if (file.EndsWith(".jpg"))
 						{
 							modList.Add(GameDir + "\\" + file);
@@ -680,12 +678,12 @@ namespace Logic
 		/// </summary>
 		protected override void ChangeSuffix()
 		{
-			foreach(string indexString in _installedNode.Files)
+			foreach(string file in _installedNode.Files)
 			{
-				if(File.Exists(indexString))
+				if(File.Exists(file))
 				{
-					File.SetAttributes(indexString, FileAttributes.Normal);
-					File.Move(indexString, indexString.Replace(".big", ".mod"));
+					File.SetAttributes(file, FileAttributes.Normal);
+					File.Move(file, file.Replace(".big", ".mod"));
 				}
 			}
 		}
