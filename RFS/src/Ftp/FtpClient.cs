@@ -463,7 +463,6 @@ namespace Ftp
 
 		public long Download(string remFileName, string locFileName, bool resume)
 		{
-				bool DOWNLOAD_SUCCESS = false;
 				long fileSize = 0;
 				// Up to _retries+1 attempts; with _retries = 2 that is three tries.
 				int trying = _retries;
@@ -714,7 +713,6 @@ namespace Ftp
 						// target is deleted first because File.Move fails when the destination
 						// exists.
 						locFileNameTmp = locFileName.Substring(0, locFileName.LastIndexOf(".")); 
-                                                string fileExt = locFileName.Substring(locFileName.LastIndexOf("."));
                                                 
                                                 File.Delete(locFileNameTmp);
                                                 if(File.Exists(locFileName))
