@@ -67,15 +67,15 @@ namespace Environment
 			byte[] enc;
 			msg = Encoding.ASCII.GetBytes(_server);
 			enc = ct.TransformFinalBlock(msg,0,msg.Length);
-			info.AddValue("p9",(object)enc);
+			info.AddValue("p9",enc);
 
 			msg = Encoding.ASCII.GetBytes(_userName);
 			enc = ct.TransformFinalBlock(msg,0,msg.Length);
-			info.AddValue("p4",(object)enc);
+			info.AddValue("p4",enc);
 			
 			msg = Encoding.ASCII.GetBytes(_password);
 			enc = ct.TransformFinalBlock(msg,0,msg.Length);
-			info.AddValue("p33",(object)enc);
+			info.AddValue("p33",enc);
 
 
 		}
