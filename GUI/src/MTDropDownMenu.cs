@@ -207,7 +207,7 @@ namespace GUI
 		private void EndTimerEventHandler(object sender, TimerEventArgs e)
 		{
 			// Raised on the timer's thread: handled on the menu's own thread.
-			if (InvokeRequired) { Invoke(new TimerEvent(EndTimerEventHandler), new object[] { sender, e }); return; }
+			if (InvokeRequired) { MTHandOff.Invoke(this, new TimerEvent(EndTimerEventHandler), new object[] { sender, e }); return; }
 			// Pumps pending messages so each item's Selected state is current before it is
 			// checked.
 			Application.DoEvents(); //allow event thread to run so the check if mouse is inside the control will work

@@ -144,6 +144,12 @@ namespace GUI
 				{
 					components.Dispose();
 				}
+				// An open progress window goes with the main window, so that a worker waiting
+				// for it is let go (see MTHandOff).
+				if(progressForm != null)
+				{
+					progressForm.Dispose();
+				}
 			}
 			base.Dispose( disposing );
 		}
@@ -878,7 +884,7 @@ namespace GUI
 		void EventHandler_ErrorEvent(object sender,LogicErrorEventArgs e) 
 		{
 			// Raised on worker threads: handled on the form's own thread.
-			if (InvokeRequired) { Invoke(new LogicErrorEvent(EventHandler_ErrorEvent), new object[] { sender, e }); return; }
+			if (InvokeRequired) { MTHandOff.Invoke(this, new LogicErrorEvent(EventHandler_ErrorEvent), new object[] { sender, e }); return; }
 			MTDialogs.MessageBox("ModToaster Error Notification",e.ErrorMessage);
 			// Any error also closes the progress window through the end handler with a Fail
 			// result. An error therefore never leaves a stale progress form that blocks play and
@@ -889,7 +895,7 @@ namespace GUI
 		void EventHandler_ModEvent(ModInstalledEventArgs e) 
 		{	
 			// Raised on worker threads: handled on the form's own thread.
-			if (InvokeRequired) { Invoke(new ModInstalledEvent(EventHandler_ModEvent), new object[] { e }); return; }
+			if (InvokeRequired) { MTHandOff.Invoke(this, new ModInstalledEvent(EventHandler_ModEvent), new object[] { e }); return; }
 			if(e.ModInstalleEnum == ModInstalleEnum.ModExists)
 			{
 				MTDialogResult result = MTDialogs.YesNoDialog(e.ModName+" exists",e.ModName + " already exists. \nDo you want to replace it?");
@@ -920,7 +926,7 @@ namespace GUI
 		void LogicProgressBeginEventHandler(object sender,LogicProgressEventArgs e)
 		{	
 			// Raised on worker threads: handled on the form's own thread.
-			if (InvokeRequired) { Invoke(new LogicProgressEvent(LogicProgressBeginEventHandler), new object[] { sender, e }); return; }
+			if (InvokeRequired) { MTHandOff.Invoke(this, new LogicProgressEvent(LogicProgressBeginEventHandler), new object[] { sender, e }); return; }
 			// Only one progress window exists at a time. A second begin while one is open just
 			// resets its value to 0 instead of stacking windows and double-subscribing handlers.
 			if(progressForm != null)
@@ -950,7 +956,7 @@ namespace GUI
 		void LogicProgressEndEventHandler(object sender,LogicProgressEventArgs e)
 		{			
 			// Raised on worker threads: handled on the form's own thread.
-			if (InvokeRequired) { Invoke(new LogicProgressEvent(LogicProgressEndEventHandler), new object[] { sender, e }); return; }
+			if (InvokeRequired) { MTHandOff.Invoke(this, new LogicProgressEvent(LogicProgressEndEventHandler), new object[] { sender, e }); return; }
 			// The end handler can arrive with no progress window, for example from the error
 			// handler, so it must be a no-op then.
 			if(progressForm == null)

@@ -200,7 +200,7 @@ namespace GUI
 		public void mtProgressCreationHandler(object sender, ProgressCreationEventArgs e)
 		{
 			// Raised on worker threads: the form is updated on its own thread.
-			if (InvokeRequired) { Invoke(new ProgressCreationEvent(mtProgressCreationHandler), new object[] { sender, e }); return; }
+			if (InvokeRequired) { MTHandOff.Invoke(this, new ProgressCreationEvent(mtProgressCreationHandler), new object[] { sender, e }); return; }
 			switch (e.ProgressCreation)
 			{
 				case ProgressCreationEnum.Check:
@@ -215,7 +215,7 @@ namespace GUI
 		public void mtProgressBeginHandler(object sender, ProgressBeginEventArgs e)
 		{
 			// Raised on worker threads: the form is updated on its own thread.
-			if (InvokeRequired) { Invoke(new ProgressBeginEvent(mtProgressBeginHandler), new object[] { sender, e }); return; }
+			if (InvokeRequired) { MTHandOff.Invoke(this, new ProgressBeginEvent(mtProgressBeginHandler), new object[] { sender, e }); return; }
 			try
 			{
 				this.ProgressTitle	= "ModToaster";
@@ -234,7 +234,7 @@ namespace GUI
 		public void mtProgressHandler(object sender, ProgressEventArgs e)
 		{
 			// Raised on worker threads: the form is updated on its own thread.
-			if (InvokeRequired) { Invoke(new ProgressEvent(mtProgressHandler), new object[] { sender, e }); return; }
+			if (InvokeRequired) { MTHandOff.Invoke(this, new ProgressEvent(mtProgressHandler), new object[] { sender, e }); return; }
 			try
 			{
 				// The title reads like "(33.3%) name".
@@ -254,7 +254,7 @@ namespace GUI
 		public  void mtProgressEndHandler(object sender, ProgressEndEventArgs e)
 		{
 			// Raised on worker threads: the form is updated on its own thread.
-			if (InvokeRequired) { Invoke(new ProgressEndEvent(mtProgressEndHandler), new object[] { sender, e }); return; }
+			if (InvokeRequired) { MTHandOff.Invoke(this, new ProgressEndEvent(mtProgressEndHandler), new object[] { sender, e }); return; }
 			switch (e.ProgressEndEnum)
 			{
 				case ProgressEndEnum.Disconnecting:

@@ -16,6 +16,11 @@ namespace ModToaster.Tests
 			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 		}
 
+		internal static void Detach(MTMainForm form)
+		{
+			form.GetType().GetMethod("DetachStateHandlers", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+		}
+
 		[Fact]
 		public void MainWindowIsBuiltWithItsResourcesAndTheGamesLists()
 		{
@@ -28,7 +33,7 @@ namespace ModToaster.Tests
 				Assert.Equal(new System.Drawing.Size(219, 46), form.imageList_Button_PlayNow.Images[3].Size);
 				Assert.Equal(6, form.imageList_TreeView_Icons.Images.Count);
 				// The window stays attached to the game state until the program ends; here it goes.
-				form.GetType().GetMethod("DetachStateHandlers", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+				Detach(form);
 			}
 		}
 

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Environment;
+using GUI;
 using Logic;
 using Logic.WebReference;
 using Xunit;
@@ -94,6 +96,7 @@ namespace ModToaster.Tests
 			Mods.IndexFileHandler catalogue = new Mods.IndexFileHandler(Installed.Standins + "/ftp/ModToaster Generals MODS/cncgenerals.mi", false);
 			catalogue.Add(new Mods.IndexNode("cancelled", "cancelled.zip", "http://cancelled.example/"));
 			LogicStateBase state = LogicStateControl.Instance.State;
+			string swp = Installed.GameDir + "cancelled.zip.swp";
 			try
 			{
 				using (StateEvents events = new StateEvents())
@@ -111,7 +114,32 @@ namespace ModToaster.Tests
 					Assert.False(events.Ends[0].Success);
 				}
 				Assert.False(File.Exists(Installed.GameDir + "cancelled.zip"));
-				Assert.True(new FileInfo(Installed.GameDir + "cancelled.zip.swp").Length < data.Length);
+				Assert.True(new FileInfo(swp).Length < data.Length);
+				Assert.False(state.IsModExist("cancelled"));
+
+				// Closing the main window during a transfer (its close handler's Yes: abort, then
+				// close) while the worker waits for the windows' thread ends the transfer.
+				File.Delete(swp);
+				using (StateEvents events = new StateEvents())
+				using (MTMainForm form = new MTMainForm())
+				{
+					form.Show();
+					state.Download("cancelled", false);
+					for (DateTime until = DateTime.Now.AddSeconds(30); DateTime.Now < until && !(File.Exists(swp) && new FileInfo(swp).Length > 0); )
+						Application.DoEvents();
+					MTProgressForm progress = (MTProgressForm)StartTests.Field(form, "progressForm");
+					state.AbortDownload();
+					form.Close();
+					bool ended = events.WaitFor(() => events.Ends.Count > 0, 5);
+					StartTests.Detach(form);
+					state.OnProgressCreation -= progress.mtProgressCreationHandler;
+					state.OnProgressBegin -= progress.mtProgressBeginHandler;
+					state.OnProgress -= progress.mtProgressHandler;
+					state.OnProgressEnd -= progress.mtProgressEndHandler;
+					Assert.True(ended);
+					Assert.True(progress.IsDisposed);
+				}
+				Assert.True(new FileInfo(swp).Length < data.Length);
 				Assert.False(state.IsModExist("cancelled"));
 			}
 			finally
@@ -119,7 +147,7 @@ namespace ModToaster.Tests
 				catalogue.RemoveByModName("cancelled");
 				catalogue.Export();
 				File.Delete(served);
-				File.Delete(Installed.GameDir + "cancelled.zip.swp");
+				File.Delete(swp);
 			}
 		}
 	}
